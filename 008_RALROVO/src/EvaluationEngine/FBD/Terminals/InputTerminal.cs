@@ -1,0 +1,23 @@
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
+
+using RALROVO.JalmeDor.SCADA.Studio.CompileServices;
+using RALROVO.JalmeDor.SCADA.Studio.CompileServices.Reporting;
+
+using RALROVO.EvaluationEngine.FBD.Exceptions;
+using RALROVO.EvaluationEngine.FBD.Variables;
+
+
+namespace RALROVO.EvaluationEngine.FBD.Terminals
+{
+    /// <summary>
+    /// Adds nothing to SlaveTerminal; the distinct type can be used to tell input terminals apart
+    /// by type.
+    /// </summary>
+    public class InputTerminal : SlaveTerminal
+    {
+        public InputTerminal( TerminalParameters parameters ) :
+            base( parameters )
+        {
+        }
+    }
+}

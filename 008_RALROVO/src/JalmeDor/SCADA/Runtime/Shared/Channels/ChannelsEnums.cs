@@ -1,0 +1,3 @@
+namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
+{
+}
