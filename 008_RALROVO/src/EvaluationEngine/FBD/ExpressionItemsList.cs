@@ -3,17 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 
-using RALROVO.JalmeDor.Diagnostics;
 using RALROVO.JalmeDor.SCADA.Runtime;
-using RALROVO.JalmeDor.SCADA.Runtime.Confidence;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.SW.FunctionalBlockEngine.Engine;
-using RALROVO.JalmeDor.SCADA.Runtime.SW.FunctionalBlockEngine.Design;
 
 using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.EvaluationEngine.FBD.Terminals;
-using RALROVO.EvaluationEngine.FBD.Constants;
 
 namespace RALROVO.EvaluationEngine.FBD
 {

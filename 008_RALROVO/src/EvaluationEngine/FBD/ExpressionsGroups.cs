@@ -541,7 +541,7 @@ namespace RALROVO.EvaluationEngine.FBD
                 if ((group_node_reader.NodeType == XmlNodeType.Element) && !group_node_reader.IsEmptyElement && group_node_reader.LocalName == "Expressions")
                 {
                     // create a list of expressions
-                    ExpressionItemsList expression_list = new ExpressionItemsList();
+                    ExpressionItemsList expression_list = new ExpressionItemsList("");
 
                     // add the new list to the collection of lists
                     AddExpressionsList(expression_list);

@@ -266,7 +266,7 @@ namespace RALROVO.EvaluationEngine.FBD
 					{
 						// A manual output is reset to its default value. Any other mode only
 						// commits its current value, so pending values are published either way.
-						if(terminal.OutputMode.GetInt64Value()==((long) TerminalOutputMode.ManualOutput))
+						if(terminal.OutputMode.GetInt64Value()==((long) OutputMode.Manual))
 						{
 							// Alarm state variables are forced through ForceValueImage with the
 							// attributes of the default value instead of CopyTo.

@@ -1,9 +1,6 @@
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 
-using RALROVO.JalmeDor.SCADA.Studio.CompileServices;
-using RALROVO.JalmeDor.SCADA.Studio.CompileServices.Reporting;
 
-using RALROVO.EvaluationEngine.FBD.Exceptions;
 using RALROVO.EvaluationEngine.FBD.Variables;
 
 

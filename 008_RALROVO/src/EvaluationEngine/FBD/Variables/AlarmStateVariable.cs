@@ -4,10 +4,7 @@ using System.Xml;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 
-using RALROVO.JalmeDor.SCADA.Studio.CompileServices;
-using RALROVO.JalmeDor.SCADA.Studio.CompileServices.Reporting;
 
-using RALROVO.EvaluationEngine.FBD.Exceptions;
 
 using System.Globalization;
 

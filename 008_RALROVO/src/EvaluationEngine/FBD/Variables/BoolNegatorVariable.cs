@@ -176,7 +176,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			{
 				// The comparison uses the negated source value against the SCADA value, so a
 				// source of false equals a SCADA value of true.
-				VariableComparison result = ((!m_source.GetBoolValue()) == value) ? VariableComparison.EqualsValue : VariableComparison.NotEqualsValue;
+				VariableComparison result = ((!m_source.GetBoolValue()) == value) ? VariableComparison.ValueEqual : (VariableComparison.ValueLess | VariableComparison.ValueGreater);
 
 				// add the information about a possible update time difference between SCADA application variables
 				result |= CompareUpdateTime(attribs.Time);

@@ -1,10 +1,8 @@
 using System;
 using System.Globalization;
 using System.Xml;
-using RALROVO.EvaluationEngine.FBD.Gates;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.EvaluationEngine.FBD.Categories;
 
 
 namespace RALROVO.EvaluationEngine.FBD.Variables
@@ -198,7 +196,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 
 			lock (m_value_access_lock)
 			{
-				VariableComparison result = (this.m_value == value ? VariableComparison.ValEqual : VariableComparison.ValDiffer);			// compare values first
+				VariableComparison result = (this.m_value == value ? VariableComparison.ValueEqual : VariableComparison.ValueLess | VariableComparison.ValueGreater);			// compare values first
 				result |= this.CompareUpdateTime(timestamp.Time);
 				return result;
 			}

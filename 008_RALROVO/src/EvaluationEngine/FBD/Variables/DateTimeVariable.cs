@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.Globalization;
 
-using RALROVO.JalmeDor.Diagnostics;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 

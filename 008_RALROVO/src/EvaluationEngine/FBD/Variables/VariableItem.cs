@@ -80,8 +80,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			if(parent_node==null)
 				throw new ArgumentException("The parent_node cannot be null", "parent_node");
 
-            // Only Unset and HW are rejected here, although the message names SW.
-            if (variable_origin == VariableOrigin.Unset || variable_origin == VariableOrigin.HW)
+            // HW and SW are reserved for the other constructors.
+            if (variable_origin == VariableOrigin.SW || variable_origin == VariableOrigin.HW)
 				throw new ArgumentException("The variable_origin cannot be HW or SW", "variable_origin");
 
 			engine_variable.ParentNode = parent_node;

@@ -8,9 +8,6 @@ using RALROVO.EvaluationEngine.FBD.Variables;
 namespace RALROVO.EvaluationEngine.FBD.Variables
 {
 
-	public delegate void VariableActionDelegate(VariableItem variable);
-	public delegate void NodeActionDelegate(FunctionNode variable);
-
 	#region class VariablesStorage
 
 	/// <summary>
@@ -223,7 +220,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 				VariableItem item = entry.Value as VariableItem;
 				// Only engine-origin, non-system variables are written. System variables are
 				// recreated by the constructor, and communication-backed items are left out.
-				if(item.VariableOrigin == VariableOrigin.Engine && item.EngineVariable.SystemType == SystemVariableType.None)
+				if(item.VariableOrigin == VariableOrigin.SW && item.EngineVariable.SystemType == SystemVariableType.None)
 				{
 					item.EngineVariable.SaveToXML(text_writer, true, null);
 				}

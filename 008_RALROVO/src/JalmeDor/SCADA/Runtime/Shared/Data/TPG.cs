@@ -4,7 +4,6 @@ using System.IO;
 using System.Xml;
 using System.Xml.XPath;
 using System.Globalization;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Security;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 {

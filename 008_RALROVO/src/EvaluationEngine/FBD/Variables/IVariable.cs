@@ -117,6 +117,10 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
         public abstract void SetStringValue(string val, ValueAttributes value_attribs);
         public abstract void SetValue(object val, ValueAttributes value_attribs);
         public abstract void CommitValue(bool set_value_written, bool replace_bad_comm_quality);
+        /// <summary>
+        /// Returns true once when the committed value differs from the value at the start of the evaluation cycle.
+        /// </summary>
+        public abstract bool XChangedDuringEvaluationAndNewValue();
 
         public FunctionNode ParentNode
         {
@@ -138,7 +142,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
         /// </summary>
         protected void TryToReplaceQuality(bool replace_bad_comm_quality)
         {
-            if (replace_bad_comm_quality || (m_value_attributes.RuntimeAttributes.Quality & ValueQuality.Communication) != ValueQuality.Communication)
+            if (replace_bad_comm_quality || (m_value_attributes.RuntimeAttributes.Quality & ValueQuality.CommError) != ValueQuality.CommError)
             {
                 m_value_attributes = m_temp_value_attributes;
             }
@@ -254,7 +258,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
                 // it.
                 if (launch_write_event && OnVariableValueChanged != null)
                 {
-                    (OnVariableValueChanged)(this);
+                    OnVariableValueChanged(this);
                 }
             }
         }
