@@ -110,9 +110,9 @@ namespace RALROVO.EvaluationEngine.FBD
 			)
 		{
 			m_time_transformations = time_transformations;
-			// Without transformations a default covering 2006 to 2025 is used.
+			// Without transformations a default covering MIN_YEAR to MAX_YEAR is used.
 			if (m_time_transformations == null)
-				m_time_transformations = TimeTransformations.CreateDefaultTransformation(2006, 2025);
+				m_time_transformations = TimeTransformations.CreateDefaultTransformation(TimeTransformations.MIN_YEAR, TimeTransformations.MAX_YEAR);
 
 			m_current_generation = generation;
 			// The last time starts at 0, so the first update yields a delta equal to the new time

@@ -66,7 +66,7 @@ namespace RALROVO.EvaluationEngine.FBD
 
 
 
-		private RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations m_time_transformations = RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.CreateDefaultTransformation(2006, 2025);
+		private RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations m_time_transformations = RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.CreateDefaultTransformation(RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.MIN_YEAR, RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.MAX_YEAR);
 
 
 
@@ -100,7 +100,7 @@ namespace RALROVO.EvaluationEngine.FBD
 			// default is put back here so the saved XML always has a definition.
 			if (m_time_transformations == null)
 			{
-				m_time_transformations = RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.CreateDefaultTransformation(2006, 2025);
+				m_time_transformations = RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.CreateDefaultTransformation(RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.MIN_YEAR, RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.MAX_YEAR);
 			}
 
 			m_time_transformations.SaveToXML(text_writer, false);
@@ -232,7 +232,7 @@ namespace RALROVO.EvaluationEngine.FBD
 
 			if (m_time_transformations == null)
 			{
-				m_time_transformations = RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.CreateDefaultTransformation(2006, 2025);
+				m_time_transformations = RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.CreateDefaultTransformation(RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.MIN_YEAR, RALROVO.JalmeDor.SCADA.Runtime.Shared.TimeTransformations.MAX_YEAR);
 			}
 		}
 
@@ -431,8 +431,9 @@ namespace RALROVO.EvaluationEngine.FBD
 		public void EvaluateSingleExpression(FunctionNode expression)
 		{
 			// Uses the current environment as it is. The generation is not advanced, so nodes
-			// already evaluated in this generation are not evaluated again.
-			DoEvaluation(expression, m_environment);
+			// already evaluated in this generation, this root included, are not evaluated again.
+			if (expression.Generation != m_environment.CurrentGeneration)
+				DoEvaluation(expression, m_environment);
 		}
 
 

@@ -44,6 +44,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 				// An unconvertible init value starts the alarm with every bit cleared.
 				m_value = (Int64) 0;
 			}
+			m_temp_value = m_value;
 		}
 
 

@@ -28,6 +28,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 				m_value = Convert.ToBoolean(init_value, CultureInfo.InvariantCulture);
 			}
 			catch { }
+			m_temp_value = m_value;
 		}
 
 

@@ -28,6 +28,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 				m_value = (ByteArrayValue)init_value;
 			}
 			catch {m_value = new ByteArrayValue();}
+			m_temp_value = m_value;
 		}
 
 		/// <summary>

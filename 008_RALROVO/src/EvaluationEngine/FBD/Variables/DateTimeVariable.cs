@@ -40,6 +40,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			{
 				m_value=DateTime.MinValue;
 			}
+			m_temp_value=m_value;
 		}
 		public DateTimeVariable(string variable_name, string unit, object init_value, FunctionNode parent_node)
 			: this(variable_name, unit, Guid.Empty, init_value, parent_node)

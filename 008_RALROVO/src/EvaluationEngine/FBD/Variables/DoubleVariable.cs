@@ -39,6 +39,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
                 // the variable at NaN instead of failing construction.
                 m_value = double.NaN;
             }
+            m_temp_value = m_value;
         }
 
         public DoubleVariable( String variable_name, String unit, Object init_value, FunctionNode parent_node ) :

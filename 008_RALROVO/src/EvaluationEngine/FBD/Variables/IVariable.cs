@@ -57,6 +57,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
         {
             m_value_attributes.RuntimeAttributes.Quality = ValueQuality.Good;
             m_value_attributes.RuntimeAttributes.Time = DateTime.UtcNow;
+            m_temp_value_attributes = m_value_attributes;
             m_parent_node = parent_node;
             m_guid = guid;
             m_name = name;

@@ -20,6 +20,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables {
                 // like "abc", leaves the variable at 0 instead of failing construction.
                 m_value = Convert.ToInt64 (init_value, CultureInfo.InvariantCulture);
             } catch { m_value = 0; }
+            m_temp_value = m_value;
         }
         public Int64Variable (string variable_name, string unit, object init_value, FunctionNode parent_node) :
             this (variable_name, unit, Guid.Empty, init_value, parent_node) { }

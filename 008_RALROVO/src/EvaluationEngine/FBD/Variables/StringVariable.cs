@@ -44,6 +44,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			{
 				m_value = "";
 			}
+			m_temp_value = m_value;
 		}
 
 		public StringVariable(string variable_name, string unit, object init_value, FunctionNode parent_node) :

@@ -46,6 +46,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			{
 				m_value = TPGValue.CreateMinimalWellDefined();
 			}
+			m_temp_value = m_value;
 		}
 
 		public TPGVariable(string variable_name, string unit, object init_value, FunctionNode parent_node) :
@@ -271,13 +272,13 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 						}
 					}
 
-					// The baseline is advanced only when lengths match; on a length mismatch it
-					// stays, so the change is reported again on the next call.
 					TPGValue.Assign(ref m_CycleInitValue, m_value);
 
 					return !is_equal;
 				}
 
+				// A length difference is a change; the new value becomes the baseline as well.
+				TPGValue.Assign(ref m_CycleInitValue, m_value);
 				return true;
 			}
 		}

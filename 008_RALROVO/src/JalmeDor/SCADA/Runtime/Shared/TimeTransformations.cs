@@ -11,7 +11,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared {
 	/// </summary>
 	public class TimeTransformations {
 		public const int MIN_YEAR = 2006;
-		public const int MAX_YEAR = 2025;
+		public const int MAX_YEAR = 2099;
 
 		string    m_name;
 		TimeSpan  m_utc_offset;
