@@ -128,17 +128,17 @@ namespace RALROVO.Tests.Engine
 	}
 
 	/// <summary>
-	/// A folder holding a copy of this test assembly, which carries the gate library and the
-	/// driver and channel plug-ins.
+	/// The folder "plugins" beside the tests, holding a copy of this test assembly, which carries the
+	/// gate library and the driver and channel plug-ins.
 	/// </summary>
 	public static class PluginFolder
 	{
 		private static readonly Lazy<string> s_path = new Lazy<string>(delegate
 		{
-			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ralrovo-plugins-" + Guid.NewGuid().ToString("N"));
+			string dir = System.IO.Path.Combine(AppContext.BaseDirectory, "plugins");
 			Directory.CreateDirectory(dir);
 			string assembly = typeof(PluginFolder).Assembly.Location;
-			File.Copy(assembly, System.IO.Path.Combine(dir, System.IO.Path.GetFileName(assembly)));
+			File.Copy(assembly, System.IO.Path.Combine(dir, System.IO.Path.GetFileName(assembly)), true);
 			return dir;
 		});
 
