@@ -83,14 +83,15 @@ namespace RALROVO.ApplicationModel
         public void Start()
         {
             // Only a group that has not started starts its children, in list order. The status
-            // turns Running after every child's Start call has returned.
+            // turns Running before the first child starts, so a child that finishes at once can
+            // finish the group.
             if (this.WorkStatus == WorkItemStatus.NotStarted)
             {
+                this.WorkStatus = WorkItemStatus.Running;
                 foreach (IWorkItem workItem in this.SubItems)
                 {
                     workItem.Start();
                 }
-                this.WorkStatus = WorkItemStatus.Running;
             }
         }
 

@@ -18,8 +18,10 @@ namespace RALROVO.ApplicationModel {
         #region Fields
 
         private static object m_SyncRoot = new object();
-        private static RoutedUICommand m_Start = null;
-        private static RoutedUICommand m_Cancel = null;
+        // Left without "= null": an initializer would make the static constructor load WPF even
+        // where the routed commands are never used.
+        private static RoutedUICommand m_Start;
+        private static RoutedUICommand m_Cancel;
         #endregion
 
         #region Properties

@@ -82,6 +82,7 @@ namespace RALROVO.DataModel.UndoRedo
         {
             // Property name must exist on the runtime type, or the cast below fails. NewState is
             // read now, so the setter must already have applied the new value.
+            Target = target;
             SubTarget = target.GetType().GetProperty(propertyName);
             OldState = oldValue;
             NewState = ((PropertyInfo)SubTarget).GetValue(target, null);
