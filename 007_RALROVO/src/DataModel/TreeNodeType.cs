@@ -12,9 +12,5 @@ namespace RALROVO.DataModel
         Folder = 1,
         Leaf = 2,
         Tree = 3,
-        /// <summary>
-        /// The alarm server configuration's name for a tree.
-        /// </summary>
-        AlarmServerConfigurationTree = Tree,
     }
 }
