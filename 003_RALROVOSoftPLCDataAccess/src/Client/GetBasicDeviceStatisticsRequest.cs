@@ -23,7 +23,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
         {
             if (m_device_statistics != null)
             {
-                return new BasicDeviceStatisticsResult(m_device_statistics.BasicStatistics, new RemoteVersion(0, 5, 0));
+                return new BasicDeviceStatisticsResult(m_device_statistics.BasicStatistics, new RemoteVersion(0, 5, 0, 0));
 
             }
             return new BasicDeviceStatisticsResult(new BasicDeviceStatistics(), RemoteVersion.DontCareRemoteVersion);

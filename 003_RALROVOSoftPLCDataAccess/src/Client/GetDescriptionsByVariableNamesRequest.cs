@@ -65,7 +65,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
 
         public void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)
         {
-            if (m_remote_version < new RemoteVersion(0, 5, 0))
+            if (m_remote_version < new RemoteVersion(0, 5, 0, 0))
             {
                 throw new UnsupportedVersionException();
             }

@@ -29,7 +29,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
         {
             if (m_soft_plc_configuration != null)
             {
-                return new LicenseInfoResult(m_soft_plc_configuration.LicensingInfo, new RemoteVersion(0, 5, 0));
+                return new LicenseInfoResult(m_soft_plc_configuration.LicensingInfo, new RemoteVersion(0, 5, 0, 0));
             }
             return new LicenseInfoResult(RALROVO.SoftPLC.DataAccess.Server.RemoteVersion.DontCareRemoteVersion);
         }
@@ -55,7 +55,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
 
         public void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)
         {
-            if (m_remote_version < new RemoteVersion(0, 4, 0))
+            if (m_remote_version < new RemoteVersion(0, 4, 0, 0))
             {
                 throw new UnsupportedVersionException();
             }

@@ -6,6 +6,7 @@ using RALROVO.EvaluationEngine.FBD.Platforms;
 using RALROVO.SoftPLC.DataAccess.RemoteAccess;
 using RALROVO.SoftPLC.DataAccess.Server;
 using RALROVO.SoftPLCProxy.Engine;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 
 namespace RALROVO.SoftPLC.DataAccess.Client
 {

@@ -82,7 +82,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
 			{
 				switch (m_login_algorithm)
 				{
-					case LoginAlgorithm.Softing:
+					case LoginAlgorithm.Normal:
 						if (m_phase == 0)
 						{
 							return new ByteArrayResult(m_challenge);
@@ -107,7 +107,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
 		{
 			get
 			{
-                if (LoginAlgorithm.Softing != m_login_algorithm)
+                if (LoginAlgorithm.Normal != m_login_algorithm)
                     return MessageType.Req_Simplified_Login;
 				return MessageType.Req_Login;
 			}
@@ -123,7 +123,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
 		{
             switch (m_login_algorithm)
             {
-                case LoginAlgorithm.Softing:
+                case LoginAlgorithm.Normal:
 			        m_login_algorithm = (LoginAlgorithm) reader.ReadInt32();
 			        m_phase = reader.ReadInt32();
 			        if (m_phase != 0)
@@ -167,7 +167,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
         {
             switch (m_login_algorithm)
             {
-                case LoginAlgorithm.Softing:
+                case LoginAlgorithm.Normal:
                     await Helpers.EnsureByteCount(dataCommunicator, stream, 2 * sizeof(int)); //Login algorithm and login phase
                     m_login_algorithm = (LoginAlgorithm)GenericBitConverter.ReadInt32(Endianness.LittleEndian, stream);
                     m_phase = GenericBitConverter.ReadInt32(Endianness.LittleEndian, stream);

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Collections;
 using RALROVO.SoftPLC.DataAccess.RemoteAccess;
 using RALROVO.SoftPLC.DataAccess.Server;
-using SoftPLCProxy.Engine.RemoteAccess;
 using RALROVO.SoftPLCProxy.Engine;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.Core.Networking.Tcp.Server;

@@ -1,10 +1,15 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Threading.Tasks;
+using RALROVO.Core.Networking.Tcp.Server;
+using RALROVO.Core.Platforms;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.SoftPLC.DataAccess.Server;
+using RALROVO.SoftPLCProxy.Engine;
 
 namespace RALROVO.SoftPLC.DataAccess.RemoteAccess
 {
@@ -88,6 +93,21 @@ namespace RALROVO.SoftPLC.DataAccess.RemoteAccess
 				m_unit = reader.ReadString();
 		}
 
+		/// <summary>
+		/// Asynchronous twin of Read.
+		/// </summary>
+		public async Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
+		{
+			await Helpers.EnsureByteCount(dataCommunicator, stream, 16);
+			m_guid = new Guid(GenericBitConverter.ReadBytes(stream, 16));
+			m_name = await Helpers.ReadStringFromStream(dataCommunicator, stream);
+			m_name_prefix = await Helpers.ReadStringFromStream(dataCommunicator, stream);
+			await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
+			m_variable_type = (VariableType)GenericBitConverter.ReadInt32(Endianness.LittleEndian, stream);
+			if (m_remote_runtime_version > new RemoteVersion(0, 2, 0, 0))
+				m_unit = await Helpers.ReadStringFromStream(dataCommunicator, stream);
+		}
+
 		public void Send(BinaryWriter writer)
 		{
 			writer.Write(m_guid.ToByteArray()); // GUID.
@@ -138,15 +158,15 @@ namespace RALROVO.SoftPLC.DataAccess.RemoteAccess
 					switch(selection)
 					{
 						case VariableSelection.Used:
-							if (item.VariableOrigin == VariableOrigin.Map_from_HW 
-								|| item.VariableOrigin == VariableOrigin.Calculated_in_Map_Section 
-								|| item.VariableOrigin == VariableOrigin.Calculated_in_Other_Map_Section)
+							if (item.VariableOrigin == VariableOrigin.OutputAutomaticValue 
+								|| item.VariableOrigin == VariableOrigin.OutputManualValue 
+								|| item.VariableOrigin == VariableOrigin.OutputMode)
 							{
 								if (item.EngineVariable.ParentNode != null)
 								{
 									Terminal t = VariableItem.ExtractOutputTerminal(item.EngineVariable, item.VariableOrigin);
 									if (t != null)
-										add = t.Status == TerminalStatus.Connected;
+										add = t.Status == TerminalStatus.Enabled;
 								}
 							} 
 							else 
@@ -214,6 +234,21 @@ namespace RALROVO.SoftPLC.DataAccess.RemoteAccess
 			{
 				VariableDescription vd = new VariableDescription(m_remote_runtime_version);
 				vd.Read(reader);
+				m_descriptions.Add(vd);
+			}
+		}
+
+		/// <summary>
+		/// Asynchronous twin of Read.
+		/// </summary>
+		public async Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
+		{
+			await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
+			int c = GenericBitConverter.ReadInt32(Endianness.LittleEndian, stream);
+			for (int i = 0; i < c; i++)
+			{
+				VariableDescription vd = new VariableDescription(m_remote_runtime_version);
+				await vd.ReadNonBlock(dataCommunicator, stream);
 				m_descriptions.Add(vd);
 			}
 		}

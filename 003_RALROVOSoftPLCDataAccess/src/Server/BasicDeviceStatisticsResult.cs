@@ -4,6 +4,9 @@ using System;
 using System.IO;
 using RALROVO.Core.Networking.Tcp.Server;
 using RALROVO.SoftPLCProxy.Engine;
+using System.Threading.Tasks;
+using RALROVO.Core.Platforms;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 
 namespace RALROVO.SoftPLC.DataAccess.Server
 {
@@ -33,6 +36,23 @@ namespace RALROVO.SoftPLC.DataAccess.Server
             if (m_remote_version > new RemoteVersion(0, 4, 0, 0))
             {
                 m_value.Status = (DeviceStatus)reader.ReadInt32();
+            }
+            else
+            {
+                m_value.Status = DeviceStatus.Unknown;
+            }
+        }
+
+        public async Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
+        {
+            await Helpers.EnsureByteCount(dataCommunicator, stream, 16);
+            m_value = new BasicDeviceStatistics();
+            m_value.LastCycleDuration = GenericBitConverter.ReadFloat64(Endianness.LittleEndian, stream);
+            m_value.UpTime = GenericBitConverter.ReadFloat64(Endianness.LittleEndian, stream);
+            if (m_remote_version > new RemoteVersion(0, 4, 0, 0))
+            {
+                await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
+                m_value.Status = (DeviceStatus)GenericBitConverter.ReadInt32(Endianness.LittleEndian, stream);
             }
             else
             {

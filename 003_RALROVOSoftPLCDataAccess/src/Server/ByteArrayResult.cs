@@ -65,10 +65,10 @@ namespace RALROVO.SoftPLC.DataAccess.Server
         public async Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
         {
             await Helpers.EnsureByteCount(dataCommunicator, stream, 1);
-            if (ReadBool(Endianness.Little, stream))
+            if (ReadBool(Endianness.LittleEndian, stream))
             {
                 await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
-                Int32 len = ReadInt32(Endianness.Little, stream);
+                Int32 len = ReadInt32(Endianness.LittleEndian, stream);
                 if (len < 0)
                 {
                     throw new InvalidDataException();

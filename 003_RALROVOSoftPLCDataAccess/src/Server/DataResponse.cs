@@ -3,7 +3,6 @@ using System.IO;
 using RALROVO.EvaluationEngine.FBD.Platforms;
 using RALROVO.SoftPLC.DataAccess.RemoteAccess;
 using System.Threading.Tasks;
-using RALROVO.Core.Runtime.Collections;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.Core.Networking.Tcp.Server;
 using RALROVO.SoftPLCProxy.Engine;

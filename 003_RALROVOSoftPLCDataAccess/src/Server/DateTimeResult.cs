@@ -5,6 +5,8 @@ using System.IO;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.Core.Networking.Tcp.Server;
 using RALROVO.SoftPLCProxy.Engine;
+using System.Threading.Tasks;
+using RALROVO.Core.Platforms;
 
 namespace RALROVO.SoftPLC.DataAccess.Server
 {
@@ -26,6 +28,12 @@ namespace RALROVO.SoftPLC.DataAccess.Server
         public void Read(BinaryReader reader)
         {
             m_value = new DateTime(reader.ReadInt64());
+        }
+
+        public async Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
+        {
+            await Helpers.EnsureByteCount(dataCommunicator, stream, 8);
+            m_value = new DateTime(GenericBitConverter.ReadInt64(Endianness.LittleEndian, stream));
         }
 
         public void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)

@@ -4,6 +4,9 @@ using System;
 using System.IO;
 using RALROVO.Core.Networking.Tcp.Server;
 using RALROVO.SoftPLCProxy.Engine;
+using System.Threading.Tasks;
+using RALROVO.Core.Platforms;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 
 namespace RALROVO.SoftPLC.DataAccess.Server
 {
@@ -25,6 +28,12 @@ namespace RALROVO.SoftPLC.DataAccess.Server
         public void Read(BinaryReader reader)
         {
             m_value = reader.ReadDouble();
+        }
+
+        public async Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
+        {
+            await Helpers.EnsureByteCount(dataCommunicator, stream, 8);
+            m_value = GenericBitConverter.ReadFloat64(Endianness.LittleEndian, stream);
         }
 
         public void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)

@@ -7,6 +7,7 @@ using RALROVO.SoftPLC.DataAccess.RemoteAccess;
 using RALROVO.Core.Networking.Tcp.Server;
 using RALROVO.SoftPLCProxy.Engine;
 using RALROVO.SoftPLCProxy;
+using System.Threading.Tasks;
 
 namespace RALROVO.SoftPLC.DataAccess.Server
 {
@@ -115,6 +116,12 @@ namespace RALROVO.SoftPLC.DataAccess.Server
             }
         }
 
+        public Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
+        {
+            // The asynchronous client does not receive file manager replies.
+            throw new NotSupportedException();
+        }
+
         public void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)
         {
             writer.Write((int)MessageType.Res_FileManagerCommand);
@@ -175,7 +182,7 @@ namespace RALROVO.SoftPLC.DataAccess.Server
                         writer.Write(m_value.FileOperation.RemoteDirectory);
                         writer.Write((m_value.FileOperation.LastWriteTime.Ticks));
                         Client.FileOperationResult fileTransferResult;
-                        Client.FileManagerCommandRequest.OperationResult result;
+                        Exception result;
                         string full_path = m_value.FileOperation.RemoteDirectory + m_value.FileOperation.FileName;
                         if (full_path == m_device_configuration.Properties.Location && m_device_configuration.Properties.LoadSaveLockFillJustOnRuntime != null)
                         {

@@ -4,6 +4,9 @@ using System.IO;
 using RALROVO.Core.Networking.Tcp.Server;
 using RALROVO.SoftPLCProxy.Engine;
 using System;
+using System.Threading.Tasks;
+using RALROVO.Core.Platforms;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 
 namespace RALROVO.SoftPLC.DataAccess.Server
 {
@@ -25,6 +28,12 @@ namespace RALROVO.SoftPLC.DataAccess.Server
         public void Read(BinaryReader reader)
         {
             m_value = new Guid(reader.ReadBytes(16));
+        }
+
+        public async Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
+        {
+            await Helpers.EnsureByteCount(dataCommunicator, stream, 16);
+            m_value = new Guid(GenericBitConverter.ReadBytes(stream, 16));
         }
 
         public void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)

@@ -4,6 +4,9 @@ using System;
 using System.IO;
 using RALROVO.Core.Networking.Tcp.Server;
 using RALROVO.SoftPLCProxy.Engine;
+using System.Threading.Tasks;
+using RALROVO.Core.Platforms;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 
 namespace RALROVO.SoftPLC.DataAccess.Server
 {
@@ -31,6 +34,16 @@ namespace RALROVO.SoftPLC.DataAccess.Server
             m_value.LicenseNumber = reader.ReadString();
             m_value.Comment = reader.ReadString();
             m_value.Authorized = reader.ReadBoolean();
+        }
+
+        public async Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
+        {
+            m_value = new LicenseInfo();
+            m_value.AuthorizationType = await Helpers.ReadStringFromStream(dataCommunicator, stream);
+            m_value.LicenseNumber = await Helpers.ReadStringFromStream(dataCommunicator, stream);
+            m_value.Comment = await Helpers.ReadStringFromStream(dataCommunicator, stream);
+            await Helpers.EnsureByteCount(dataCommunicator, stream, 1);
+            m_value.Authorized = GenericBitConverter.ReadBool(Endianness.LittleEndian, stream);
         }
 
         public void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)

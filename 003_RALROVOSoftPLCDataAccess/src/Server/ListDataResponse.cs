@@ -5,6 +5,7 @@ using RALROVO.Core;
 using RALROVO.Core.Networking.Tcp.Server;
 using RALROVO.SoftPLCProxy.Engine;
 using RALROVO.SoftPLC.DataAccess.Client;
+using System.Threading.Tasks;
 
 namespace RALROVO.SoftPLC.DataAccess.Server
 {
@@ -29,6 +30,11 @@ namespace RALROVO.SoftPLC.DataAccess.Server
         public void Read(BinaryReader reader)
         {
             m_variable_description_list.Read(reader);
+        }
+
+        public async Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
+        {
+            await m_variable_description_list.ReadNonBlock(dataCommunicator, stream);
         }
 
         public void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)
