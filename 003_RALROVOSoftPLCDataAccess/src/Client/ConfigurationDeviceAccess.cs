@@ -146,7 +146,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
             }
             set
             {
-                RTCRequest request = new RTCRequest(RTCCommand.SetTime, DateTime.UtcNow, m_socket_client.ConnectedVersion);
+                RTCRequest request = new RTCRequest(RTCCommand.SetTime, value, m_socket_client.ConnectedVersion);
                 m_socket_client.SendObject(request, true);
             }
         }

@@ -111,7 +111,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
         public async Task ReadNonBlock(RALROVO.Core.Networking.Tcp.Server.IDataCommunicator dataCommunicator, RALROVO.SoftPLCProxy.Engine.MemoryStreamWithDifferentReadAndWritePosition stream)
         {
             await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
-            var guids_count = GenericBitConverter.ReadInt32(Endianness.BigEndian, stream);
+            var guids_count = GenericBitConverter.ReadInt32(Endianness.LittleEndian, stream);
 
             // alokuje sa pole GUIDsov
             m_variable_guids = new Guid[guids_count];

@@ -129,7 +129,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
         public async Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
         {
             await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
-            FileManagerCommandType type = (FileManagerCommandType)RALROVO.Core.Platforms.GenericBitConverter.ReadInt32(RALROVO.Core.Platforms.Endianness.BigEndian, stream);
+            FileManagerCommandType type = (FileManagerCommandType)RALROVO.Core.Platforms.GenericBitConverter.ReadInt32(RALROVO.Core.Platforms.Endianness.LittleEndian, stream);
             m_file_manager_command = new FileManagerCommand(type);
 
             switch (m_file_manager_command.Command)

@@ -65,9 +65,9 @@ namespace RALROVO.SoftPLC.DataAccess.Client
         {
             // Message type has already been read!
             await Helpers.EnsureByteCount(dataCommunicator, stream, 8);
-            this.m_PriorityUpdatePeriod = TimeSpan.FromTicks(RALROVO.Core.Platforms.GenericBitConverter.ReadInt64(RALROVO.Core.Platforms.Endianness.BigEndian, stream));
+            this.m_PriorityUpdatePeriod = TimeSpan.FromTicks(RALROVO.Core.Platforms.GenericBitConverter.ReadInt64(RALROVO.Core.Platforms.Endianness.LittleEndian, stream));
             await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
-            Int32 count = RALROVO.Core.Platforms.GenericBitConverter.ReadInt32(RALROVO.Core.Platforms.Endianness.BigEndian, stream);
+            Int32 count = RALROVO.Core.Platforms.GenericBitConverter.ReadInt32(RALROVO.Core.Platforms.Endianness.LittleEndian, stream);
             if (count > 100)
             {
                 throw new ArgumentOutOfRangeException("Cannot set so many HW priority updates.");

@@ -53,7 +53,7 @@ namespace RALROVO.SoftPLC.DataAccess.Client
         {
             // Message type has already been read!
             await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
-            m_variable_selection = (VariableSelection)RALROVO.Core.Platforms.GenericBitConverter.ReadInt32(RALROVO.Core.Platforms.Endianness.BigEndian, stream);
+            m_variable_selection = (VariableSelection)RALROVO.Core.Platforms.GenericBitConverter.ReadInt32(RALROVO.Core.Platforms.Endianness.LittleEndian, stream);
         }
 
         public void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)

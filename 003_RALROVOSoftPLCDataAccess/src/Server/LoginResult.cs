@@ -50,11 +50,11 @@ namespace RALROVO.SoftPLC.DataAccess.Server
         public async System.Threading.Tasks.Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
         {
             await JalmeDor.SCADA.Runtime.Shared.Helpers.EnsureByteCount(dataCommunicator, stream, 17);
-            this.m_success = Core.Platforms.GenericBitConverter.ReadBool(Core.Platforms.Endianness.BigEndian, stream);
-            this.m_version.Version1 = Core.Platforms.GenericBitConverter.ReadInt32(Core.Platforms.Endianness.BigEndian, stream);
-            this.m_version.Version2 = Core.Platforms.GenericBitConverter.ReadInt32(Core.Platforms.Endianness.BigEndian, stream);
-            this.m_version.Version3 = Core.Platforms.GenericBitConverter.ReadInt32(Core.Platforms.Endianness.BigEndian, stream);
-            this.m_version.Version4 = Core.Platforms.GenericBitConverter.ReadInt32(Core.Platforms.Endianness.BigEndian, stream);
+            this.m_success = Core.Platforms.GenericBitConverter.ReadBool(Core.Platforms.Endianness.LittleEndian, stream);
+            this.m_version.Version1 = Core.Platforms.GenericBitConverter.ReadInt32(Core.Platforms.Endianness.LittleEndian, stream);
+            this.m_version.Version2 = Core.Platforms.GenericBitConverter.ReadInt32(Core.Platforms.Endianness.LittleEndian, stream);
+            this.m_version.Version3 = Core.Platforms.GenericBitConverter.ReadInt32(Core.Platforms.Endianness.LittleEndian, stream);
+            this.m_version.Version4 = Core.Platforms.GenericBitConverter.ReadInt32(Core.Platforms.Endianness.LittleEndian, stream);
         }
 
 		public void Send(BinaryWriter writer, RALROVO.EvaluationEngine.FBD.Platforms.IPlatform platform, ref ActionAfterSend action_after_send)

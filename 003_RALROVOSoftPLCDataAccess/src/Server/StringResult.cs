@@ -39,7 +39,6 @@ namespace RALROVO.SoftPLC.DataAccess.Server
 
 		public void Read(BinaryReader reader)
 		{
-			m_value = reader.ReadString();
 			bool result = reader.ReadBoolean();
 			if (result)
 				m_value = reader.ReadString(); 			
@@ -49,7 +48,6 @@ namespace RALROVO.SoftPLC.DataAccess.Server
 
         public async System.Threading.Tasks.Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
         {
-            this.m_value = await Helpers.ReadStringFromStream(dataCommunicator, stream);
             await Helpers.EnsureByteCount(dataCommunicator, stream, 1);
             bool result = Core.Platforms.GenericBitConverter.ReadBool(Core.Platforms.Endianness.BigEndian, stream);
             if (result)
