@@ -109,6 +109,10 @@ namespace RALROVO.Core.Persistence.Xml
             {
                 return (T)(object)text;
             }
+            if (typeof(T) == typeof(DateTime))
+            {
+                return (T)(object)XmlConvert.ToDateTime(text, XmlDateTimeSerializationMode.RoundtripKind);
+            }
             return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(text);
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Xml;
 using System.Xml.Linq;
 using RALROVO.Core.Persistence.Serialization;
 
@@ -22,7 +23,10 @@ namespace RALROVO.Core.Persistence.Xml
         {
             if (value != null)
             {
-                string text = (value is string) ? (string)(object)value : TypeDescriptor.GetConverter(value.GetType()).ConvertToInvariantString(value);
+                // Times keep their milliseconds and kind: the converter's invariant text would drop both.
+                string text = (value is string) ? (string)(object)value
+                    : (value is DateTime) ? XmlConvert.ToString((DateTime)(object)value, XmlDateTimeSerializationMode.RoundtripKind)
+                    : TypeDescriptor.GetConverter(value.GetType()).ConvertToInvariantString(value);
                 m_Element.SetAttributeValue(XmlObjectReader.GetAttributeName(m_Element, ns, name), text);
             }
         }

@@ -28,6 +28,7 @@ namespace RALROVO.Tests.Core.Persistence
             public double Space = 0.25;
             public int Level;
             public Resolution Resolution = Resolution.Year;
+            public DateTime From;
             public string DefaultName { get { return "graphSettings"; } }
             public Guid TypeId { get { return Guid.Empty; } }
             public void ReadFrom(IReader reader)
@@ -37,6 +38,7 @@ namespace RALROVO.Tests.Core.Persistence
                 Space = reader.ReadValueAsAttribute(NS, "space", 0.25);
                 Level = reader.ReadValueAsAttribute<int>(NS, "level");
                 Resolution = reader.ReadValueAsAttribute(NS, "resolution", Resolution.Year);
+                From = reader.ReadValueAsAttribute(NS, "from", DateTime.MinValue);
             }
             public void WriteTo(IWriter writer)
             {
@@ -45,6 +47,7 @@ namespace RALROVO.Tests.Core.Persistence
                 writer.WriteValueAsAttribute(NS, "space", Space);
                 writer.WriteValueAsAttribute(NS, "level", Level);
                 writer.WriteValueAsAttribute(NS, "resolution", Resolution);
+                writer.WriteValueAsAttribute(NS, "from", From);
             }
         }
 
@@ -125,7 +128,7 @@ namespace RALROVO.Tests.Core.Persistence
         public void TemplateRoundTripsThroughAFile()
         {
             Template template = new Template();
-            template.Settings = new Settings { AxisName = "a <b> & \"c\"", ShowGrid = false, Space = 1.0 / 3, Level = -7, Resolution = Resolution.Day };
+            template.Settings = new Settings { AxisName = "a <b> & \"c\"", ShowGrid = false, Space = 1.0 / 3, Level = -7, Resolution = Resolution.Day, From = new DateTime(2026, 12, 14, 8, 30, 15, 250, DateTimeKind.Utc) };
             template.Points.Add(new Point { Id = "p1", Visualization = new Line { Thickness = 2.5 } });
             template.Points.Add(new Point { Id = "p2" });
             template.DefaultNamed.Add(new MarkedPoint { Id = "m1" });
@@ -145,6 +148,8 @@ namespace RALROVO.Tests.Core.Persistence
                 Assert.Equal(1.0 / 3, read.Settings.Space);
                 Assert.Equal(-7, read.Settings.Level);
                 Assert.Equal(Resolution.Day, read.Settings.Resolution);
+                Assert.Equal(template.Settings.From, read.Settings.From);
+                Assert.Equal(DateTimeKind.Utc, read.Settings.From.Kind);
                 Assert.Null(read.Missing);
                 Assert.Equal(new[] { "p1", "p2" }, new[] { read.Points[0].Id, read.Points[1].Id });
                 Assert.Equal(2.5, Assert.IsType<Line>(read.Points[0].Visualization).Thickness);
