@@ -10,8 +10,9 @@ namespace RALROVO.Controls.Wpf.Converters
 {
     /// <summary>
     /// Maps a WorkItemStatus to the visibility of a button chosen by the parameter "cancel" or
-    /// "continue" (case-insensitive). Queued statuses show Cancel and collapse Continue. Finished
-    /// and Error do the opposite. Input that is not a status is returned unchanged.
+    /// "continue" (case-insensitive). Statuses of work not yet over show Cancel and collapse
+    /// Continue. Finished and FinishedWithError do the opposite. Input that is not a status is
+    /// returned unchanged.
     /// </summary>
     public class WorkItemStatusVisibilityConverter : IValueConverter
     {
@@ -34,11 +35,11 @@ namespace RALROVO.Controls.Wpf.Converters
                     case "continue":
                         switch (itemstatus)
                         {
-                            case WorkItemStatus.QueuedForCancelling:
-                            case WorkItemStatus.QueuedForStart:
+                            case WorkItemStatus.Cancelling:
+                            case WorkItemStatus.NotStarted:
                                 return System.Windows.Visibility.Collapsed;
                             case WorkItemStatus.Finished:
-                            case WorkItemStatus.Error:
+                            case WorkItemStatus.FinishedWithError:
                                 return System.Windows.Visibility.Visible;
                             default:
                                 break;
@@ -47,11 +48,11 @@ namespace RALROVO.Controls.Wpf.Converters
                     case "cancel":
                         switch (itemstatus)
                         {
-                            case WorkItemStatus.QueuedForCancelling:
-                            case WorkItemStatus.QueuedForStart:
+                            case WorkItemStatus.Cancelling:
+                            case WorkItemStatus.NotStarted:
                                 return System.Windows.Visibility.Visible;
                             case WorkItemStatus.Finished:
-                            case WorkItemStatus.Error:
+                            case WorkItemStatus.FinishedWithError:
                                     return System.Windows.Visibility.Collapsed;
                             default:
                                 break;
@@ -62,7 +63,8 @@ namespace RALROVO.Controls.Wpf.Converters
                 }
             }
 
-            return value;
+            // Any other status (Running, Cancelled) leaves Cancel shown and Continue collapsed.
+            return (parameter != null && parameter.ToString().ToLower() == "cancel") ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
         }
         /// <summary>
         /// One-way only.

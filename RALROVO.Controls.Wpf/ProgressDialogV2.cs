@@ -80,11 +80,10 @@ namespace RALROVO.Controls.Wpf
             // converter drives the buttons.
             switch (WorkItem.WorkStatus)
             {
-                case WorkItemStatus.QueuedForCancelling:
-                case WorkItemStatus.QueuedForStart:
-                case WorkItemStatus.Running:
                 case WorkItemStatus.Cancelling:
-                case WorkItemStatus.Error:
+                case WorkItemStatus.NotStarted:
+                case WorkItemStatus.Running:
+                case WorkItemStatus.FinishedWithError:
                     break;
                 case WorkItemStatus.Finished:
                     // IsVisible guards against setting DialogResult while the window is not shown,
