@@ -113,7 +113,7 @@ namespace RALROVO.AlarmServer.DataModel.Core
         {           
             // The password goes into the identity as plain text and is kept on the returned
             // object.
-            ServerIdentity serverIdentity = new ServerIdentity(uri, user, new PasswordEntry(PasswordEncoding.Plain, password));
+            ServerIdentity serverIdentity = new ServerIdentity(uri, user, new PasswordEntry(PasswordEncoding.PlainText, password));
             DomainServerEditorClient domainServerEditorClient = Connect(serverIdentity);
 
             DomainServerConfiguration domainServerConfiguration = null;

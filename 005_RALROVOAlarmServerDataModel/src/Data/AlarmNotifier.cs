@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Threading;
 using RALROVO.AlarmServer.Browser;
+using RALROVO.DataModel;
 
 namespace RALROVO.AlarmServer.DataModel.Data
 {
@@ -257,10 +258,10 @@ namespace RALROVO.AlarmServer.DataModel.Data
 
                 // When the application configuration failed to load, the window keeps its default
                 // settings.
-                if (AppConfig.Current.Error == false)
+                if (RALROVO.AlarmServer.Browser.AppConfig.Current.Error == false)
                 {
-                    alarmFullScreenWindow.HideAckButtons = AppConfig.Current.AlarmFullscreenWindowSettings.HideAckButtons;
-                    alarmFullScreenWindow.WakeUpMonitor = AppConfig.Current.AlarmFullscreenWindowSettings.WakeUpMonitor;
+                    alarmFullScreenWindow.HideAckButtons = RALROVO.AlarmServer.Browser.AppConfig.Current.AlarmFullscreenWindowSettings.HideAckButtons;
+                    alarmFullScreenWindow.WakeUpMonitor = RALROVO.AlarmServer.Browser.AppConfig.Current.AlarmFullscreenWindowSettings.WakeUpMonitor;
                 }
 
                 alarmFullScreenWindow.Show();

@@ -19,7 +19,6 @@ using RALROVO.DataModel.UndoRedo;
 
 using RALROVO.AlarmServer.DataModel.Core;
 using RALROVO.Core.UndoRedo;
-using RALROVO.Core.Utils;
 
 using AlarmServerConfigurationData = RALROVO.AlarmServer.DataModel.Core.AlarmServerConfiguration;
 
@@ -438,7 +437,7 @@ namespace RALROVO.AlarmServer.DataModel.Data
         /// </summary>
         private void SetAlarmChange(AlarmRecord alarmRecord)
         {
-            lock ((AlarmPointsUpdater.SetRecordsQueue.SyncRoot))
+            lock (((ICollection)AlarmPointsUpdater.SetRecordsQueue).SyncRoot)
             {
                 AlarmPointsUpdater.SetRecordsQueue.Add(alarmRecord);
             }
@@ -446,7 +445,7 @@ namespace RALROVO.AlarmServer.DataModel.Data
 
         public void SetMetadata(SetMetadataItemCouple setMetadataItemCouple)
         {
-            lock ((AlarmPointsUpdater.SetMetadataQueue.SyncRoot))
+            lock (((ICollection)AlarmPointsUpdater.SetMetadataQueue).SyncRoot)
             {
                 AlarmPointsUpdater.SetMetadataQueue.Add(setMetadataItemCouple);
             }

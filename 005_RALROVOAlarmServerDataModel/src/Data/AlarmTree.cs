@@ -62,7 +62,7 @@ namespace RALROVO.AlarmServer.DataModel.Data
 
         public AlarmTree(string id, string name, bool definesRights, AlarmServerConfiguration alarmServerConfiguration)
         {
-            NodeType = TreeNodeType.AlarmServerConfigurationTree;
+            NodeType = TreeNodeType.Tree;
             Id = id;
             Name = name;
             DefinesRights = definesRights;
@@ -74,7 +74,7 @@ namespace RALROVO.AlarmServer.DataModel.Data
         /// </summary>
         public AlarmTree(PermissionItemTree<RALROVO.AlarmServer.Shared.Data.AlarmPointTreeItem> permissionItemTree, AlarmServerConfiguration alarmServerConfiguration)
         {
-            NodeType = TreeNodeType.AlarmServerConfigurationTree;
+            NodeType = TreeNodeType.Tree;
             Name = permissionItemTree.Name;
             Id = permissionItemTree.Id;
             DefinesRights = permissionItemTree.DefinesRights;

@@ -131,7 +131,7 @@ namespace RALROVO.AlarmServer.DataModel.Data {
                         var td = successor as TreeDataModel;
                         if (td != null) {
                             if (td.Name == alarmTreeFolder.Name) {
-                                alarmTreeFolder.Name = AlarmServerEditor.CopyOf + alarmTreeFolder.Name;
+                                alarmTreeFolder.Name = Resources.AlarmServerEditor.CopyOf + alarmTreeFolder.Name;
                             }
                         }
                     }                

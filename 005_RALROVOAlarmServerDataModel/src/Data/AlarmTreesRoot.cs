@@ -62,7 +62,7 @@ namespace RALROVO.AlarmServer.DataModel.Data {
                     var td = successor as TreeDataModel;
                     if (td != null) {
                         if (td.Name == alarmTree.Name) {
-                            alarmTree.Name = AlarmServerEditor.CopyOf + alarmTree.Name;
+                            alarmTree.Name = Resources.AlarmServerEditor.CopyOf + alarmTree.Name;
                         }
                     }
                 }           

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using RALROVO.AlarmServer.DataModel.Data;
 using RALROVO.AlarmServer.Shared;
 using RALROVO.DataModel.Collections;
-using RALROVO.Shared.Util;
 
 namespace RALROVO.AlarmServer.DataModel.Data
 {

@@ -7,8 +7,6 @@ using System.Windows.Data;
 using RALROVO.AlarmServer.DataModel.Data;
 using RALROVO.AlarmServer.Shared;
 using RALROVO.DataModel.Collections;
-using RALROVO.Shared.Util;
-using RALROVO.Shared.Util.Logging;
 
 namespace RALROVO.AlarmServer.DataModel.Data
 {

@@ -22,7 +22,7 @@ namespace RALROVO.AlarmServer.ApplicationModel
             // it once even if several threads ask at the same time.
             this.m_ParsedData = new Lazy<DataModel.Data.DomainServerConfiguration>(() => { return new DataModel.Data.DomainServerConfiguration(Data); }, true);
 			WorkItemName = ServerClientWorker.UsersDefinitions;
-			WorkItemStateDescription = ServerClientDownloadWorker.DownloadingDataFromServer;
+			WorkItemStateDescription = DataModel.Resources.ServerClientDownloadWorker.DownloadingDataFromServer;
 		}
 
 		public DataModel.Core.DomainServerConfiguration Data
@@ -95,11 +95,11 @@ namespace RALROVO.AlarmServer.ApplicationModel
 		{
 			if (Error != null)
 			{
-				WorkItemStateDescription = ServerClientDownloadWorker.AnErrorOccuredDuringDownload;
+				WorkItemStateDescription = DataModel.Resources.ServerClientDownloadWorker.AnErrorOccuredDuringDownload;
 			}
 			else
 			{
-				WorkItemStateDescription = ServerClientDownloadWorker.DataDownloadedFromServer;
+				WorkItemStateDescription = DataModel.Resources.ServerClientDownloadWorker.DataDownloadedFromServer;
 			}
 		}
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using RALROVO.AlarmServer.DataModel.AppConfig.ConfigElements;
-using RALROVO.Dialogs.Wpf;
 
 using RALROVO.AlarmServer.Shared.Data;
 
