@@ -48,6 +48,8 @@ namespace RALROVO.AlarmServer.DataModel.Settings
         /// </summary>
         public AlarmServerBrowserSettings GetSettingsForUri(string uri)
         {
+            // Settings are kept under the URI's canonical form, as AddOrReplaceSettings writes it.
+            uri = new Uri(uri).ToString();
             if (AlarmServerBrowserSettingsForConnectionsDictionary.ContainsKey(uri))
             {
                 return AlarmServerBrowserSettingsForConnectionsDictionary[uri];

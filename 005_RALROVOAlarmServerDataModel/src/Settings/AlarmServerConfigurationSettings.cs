@@ -40,7 +40,7 @@ namespace RALROVO.AlarmServer.DataModel.Settings
         /// </summary>
         public void Update(View.AlarmServerConfiguration alarmServerConfiguration)
         {
-            foreach (AlarmTree tree in alarmServerConfiguration.AlarmTrees)
+            foreach (Data.AlarmTree tree in alarmServerConfiguration.AlarmTrees)
             {
                 if (tree.Id == SelectedAlarmTreeId)
                 {

@@ -86,7 +86,7 @@ namespace RALROVO.AlarmServer.DataModel.Settings
 
         public HistoryQuerySettings() { }
 
-        public HistoryQuerySettings(HistoryQuery historyQuery)
+        public HistoryQuerySettings(View.HistoryQuery historyQuery)
         {
             TimePeriod = historyQuery.TimePeriod;
             From = historyQuery.From;
@@ -113,7 +113,7 @@ namespace RALROVO.AlarmServer.DataModel.Settings
         /// Restores only selection and control settings. Name, period, dates and packages go in
         /// when the query is created.
         /// </summary>
-        public void Update(HistoryQuery historyQuery)
+        public void Update(View.HistoryQuery historyQuery)
         {
             historyQuery.IsSelected = IsSelected;
 
