@@ -519,7 +519,7 @@ namespace RALROVO.AlarmServer.DataModel
 					this,
                     RALROVO.AlarmServer.DataModel.Resources.ConnectionProfilesEditorDialog.ValidationErrors_Message,
                     RALROVO.AlarmServer.DataModel.Resources.ConnectionProfilesEditorDialog.ValidationErrors_WindowTitle,
-                    RALROVO.Controls.Wpf.MessageBoxButton.Ok
+                    RALROVO.Controls.Wpf.MessageBoxButton.OK
 				);
 			}
 
