@@ -1953,7 +1953,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 		/// <summary>
 		/// Public field with no use in the shown code.
 		/// </summary>
-		public RALROVO.Controls.Wpf.TreeListView TEST_TreeListView;
+		public RALROVO.Controls.Wpf.TreeListView.TreeListView TEST_TreeListView;
 
 		#endregion Properties
 
