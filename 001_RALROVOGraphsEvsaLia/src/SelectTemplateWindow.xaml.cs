@@ -309,8 +309,8 @@ namespace RALROVO.Graphs.EvsaLia
 
             // The prompt shows the file name without its last extension, so "Pump.bgtpl" is shown
             // as 'Pump'.
-            bool? result = RALROVO.Controls.Wpf.MessageBox.Show(this, RALROVO.Graphs.EvsaLia.Resources.SelectTemplateWindow.DoYouReallyWantToDeleteTemplate +
-                                                 " '" + fi.Name.Remove(fi.Name.LastIndexOf('.')) + "' ?",
+            bool? result = RALROVO.Controls.Wpf.MessageBox.Show(this, String.Format(RALROVO.Graphs.EvsaLia.Resources.SelectTemplateWindow.DoYouReallyWantToDeleteTemplate,
+                                                 "'" + fi.Name.Remove(fi.Name.LastIndexOf('.')) + "'"),
                                                  RALROVO.Graphs.EvsaLia.Resources.SelectTemplateWindow.DeleteTemplate, RALROVO.Controls.Wpf.MessageBoxButton.YesNo);
 
             if (result == true)

@@ -146,8 +146,8 @@ namespace RALROVO.Graphs.EvsaLia.DataLoadingAndProcessingChain
 
         /// <summary>
         /// Rounds the remaining requests to whole calendar months and merges adjacent months into
-        /// one request each. Example: 10 Jan to 5 Mar gives the months Jan and Feb and then one
-        /// request from 1 Jan to 31 Mar.
+        /// one request each. Example: 10 Jan to 5 Mar gives the months Jan, Feb and Mar and then one
+        /// request from 1 Jan to the end of 31 Mar.
         /// </summary>
         private void OpimizeRequestsToMonths(List<DataLoaderRequest> dataLoaderRequests)
         {
@@ -162,9 +162,8 @@ namespace RALROVO.Graphs.EvsaLia.DataLoadingAndProcessingChain
                 DateTime requestMonthFrom = new DateTime(dataLoaderRequest.TimeStamp.From.Year,
                                                          dataLoaderRequest.TimeStamp.From.Month, 1);
                 DateTime requestMonthTo = new DateTime(dataLoaderRequest.TimeStamp.To.Year, dataLoaderRequest.TimeStamp.To.Month, 1);
-                // The To month itself is left out here, because the end is set to the last day of
-                // the following month further down.
-                for (; requestMonthFrom < requestMonthTo; requestMonthFrom = requestMonthFrom.AddMonths(1))
+                // The To month is included, so a request within one month still loads that month.
+                for (; requestMonthFrom <= requestMonthTo; requestMonthFrom = requestMonthFrom.AddMonths(1))
                 {
                     if (months.Contains(requestMonthFrom) == false)
                     {
@@ -191,10 +190,9 @@ namespace RALROVO.Graphs.EvsaLia.DataLoadingAndProcessingChain
                 } while (months.Contains(dateTo));
                 i--;
 
-                // From the month after the last present one, this steps to one day before the next
-                // month, so the range ends on the last day of the month after the last present
-                // one.
-                dateTo = dateTo.AddMonths(1).AddDays(-1);
+                // dateTo is the month after the last present one, so the range ends one tick before
+                // it, at the end of the last day of the last present month.
+                dateTo = dateTo.AddTicks(-1);
                 dataLoaderRequests.Add(new DataLoaderRequest(dataPoints, new TimeStamp(dateFrom, dateTo)));
             }
         }
@@ -440,18 +438,17 @@ namespace RALROVO.Graphs.EvsaLia.DataLoadingAndProcessingChain
             {
                 foreach (KeyValuePair<Guid, IDictionary> keyValuePair in result)
                 {
+                    // The values are copied into a new history, so the histories held by the cache
+                    // keep their own time range.
                     if (resultClass.ContainsKey(keyValuePair.Key) == false)
                     {
-                        resultClass.Add(keyValuePair.Key, keyValuePair.Value);
+                        resultClass.Add(keyValuePair.Key, (IDictionary) Activator.CreateInstance(keyValuePair.Value.GetType()));
                     }
-                    else
+                    foreach (DictionaryEntry dictionaryEntry in keyValuePair.Value)
                     {
-                        foreach (DictionaryEntry dictionaryEntry in keyValuePair.Value)
+                        if (resultClass[keyValuePair.Key].Contains(dictionaryEntry.Key) == false)
                         {
-                            if (resultClass[keyValuePair.Key].Contains(dictionaryEntry.Key) == false)
-                            {
-                                resultClass[keyValuePair.Key].Add(dictionaryEntry.Key, dictionaryEntry.Value);
-                            }
+                            resultClass[keyValuePair.Key].Add(dictionaryEntry.Key, dictionaryEntry.Value);
                         }
                     }
                 }
