@@ -40,7 +40,7 @@ namespace RALROVO.Graphs.JalmeDorDataProvider.Temp
 		/// </summary>
 		public string StationPath
 		{
-			get { return Path.Combine(DirPath.Replace('\\', Path.DirectorySeparatorChar), Station); }
+			get { return Path.Combine(DirPath, Station); }
 		}
 	}
 }
