@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Controls;
 using RALROVO.AlarmServer.Messaging;
-using RALROVO.AlarmServer.Shared.Utils;
 using RALROVO.Controls.Wpf;
 using RALROVO.Dialogs.Wpf;
 using System.Threading.Tasks;
@@ -45,12 +44,12 @@ namespace RALROVO.AlarmServer.DataModel
                         // is already selected neither recomputes From and To nor reads again.
                         var messageLogUserControl = d as MessageLogUserControl;
 
-                        TimePeriod newSelectedTimePeriod = (TimePeriod)e.NewValue;
+                        TimePeriod? newSelectedTimePeriod = (TimePeriod?)e.NewValue;
 
                         messageLogUserControl.SetFromTo(newSelectedTimePeriod);
 
-                        // None leaves From and To as they were and starts no read.
-                        if (newSelectedTimePeriod != TimePeriod.None)
+                        // No period leaves From and To as they were and starts no read.
+                        if (newSelectedTimePeriod != null)
                         {
                             messageLogUserControl.ReadMessages();
                         }
@@ -58,9 +57,9 @@ namespace RALROVO.AlarmServer.DataModel
                 )
         );
 
-        public TimePeriod SelectedTimePeriod
+        public TimePeriod? SelectedTimePeriod
         {
-            get { return (TimePeriod)GetValue(SelectedTimePeriodProperty); }
+            get { return (TimePeriod?)GetValue(SelectedTimePeriodProperty); }
             set { SetValue(SelectedTimePeriodProperty, value); }
         }
 
@@ -72,7 +71,7 @@ namespace RALROVO.AlarmServer.DataModel
             "From",
             typeof(DateTime),
             typeof(MessageLogUserControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(DateTime.MinValue));
 
         public DateTime From
         {
@@ -84,7 +83,7 @@ namespace RALROVO.AlarmServer.DataModel
             "To",
             typeof(DateTime),
             typeof(MessageLogUserControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(DateTime.MinValue));
 
         public DateTime To
         {
@@ -116,9 +115,9 @@ namespace RALROVO.AlarmServer.DataModel
         /// To is the current UTC time and From lies one period before it. Month and year steps are
         /// calendar steps, so their length in days varies.
         /// </summary>
-        private void SetFromTo(TimePeriod timePeriod)
+        private void SetFromTo(TimePeriod? timePeriod)
         {
-            if ( timePeriod == TimePeriod.None ) { return; }
+            if ( timePeriod == null ) { return; }
 
             To = DateTime.UtcNow;
             // Any period without a case below yields an empty range, with From equal to To.

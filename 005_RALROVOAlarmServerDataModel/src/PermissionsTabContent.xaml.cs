@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using RALROVO.Core.Access.Control;
-using RALROVO.Core.Access.Authentication;
 using System.Collections.ObjectModel;
 using RALROVO.DataModel;
 using RALROVO.AlarmServer.DataModel.Data;
@@ -74,7 +73,7 @@ namespace RALROVO.AlarmServer.DataModel
 			{
 				foreach (PermissionAssignment permissionAssignment in permissionNode.PermissionAssignments)
 				{
-					Core.Access.Control.Permissions permissions = new Core.Access.Control.Permissions();
+					RALROVO.Core.Access.Control.Permissions permissions = new RALROVO.Core.Access.Control.Permissions();
 
 					foreach (PermissionItem permissionItem in permissionAssignment.Permissions)
 					{
@@ -90,9 +89,9 @@ namespace RALROVO.AlarmServer.DataModel
 		/// Each new owner gets its own clone of every available permission, so no two rows share
 		/// item state.
 		/// </summary>
-		private Core.Access.Control.Permissions CreateEmptyPermissions()
+		private RALROVO.Core.Access.Control.Permissions CreateEmptyPermissions()
 		{
-			Core.Access.Control.Permissions permissions = new Core.Access.Control.Permissions();
+			RALROVO.Core.Access.Control.Permissions permissions = new RALROVO.Core.Access.Control.Permissions();
 			
 			foreach (PermissionItem allAvailablePermission in m_AllAvailablePermissions)
 			{

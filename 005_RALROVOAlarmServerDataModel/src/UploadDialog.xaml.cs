@@ -104,8 +104,8 @@ namespace RALROVO.AlarmServer.DataModel
 
 			if (result == true)
 			{
-				RALROVO.Controls.Wpf.MessageBox.Show(this, ConnectionProfilesEditorDialog.ValidationErrors_Message,
-					ConnectionProfilesEditorDialog.ValidationErrors_WindowTitle, RALROVO.Controls.Wpf.MessageBoxButton.OK);
+				RALROVO.Controls.Wpf.MessageBox.Show(this, RALROVO.AlarmServer.DataModel.Resources.ConnectionProfilesEditorDialog.ValidationErrors_Message,
+					RALROVO.AlarmServer.DataModel.Resources.ConnectionProfilesEditorDialog.ValidationErrors_WindowTitle, RALROVO.Controls.Wpf.MessageBoxButton.OK);
 			}
 
 			return result;
@@ -136,10 +136,10 @@ namespace RALROVO.AlarmServer.DataModel
 		private void OpenProfileButton_Click(object sender, RoutedEventArgs e)
 		{
 			System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
-			openFileDialog.Title = ConnectionProfilesEditorDialog.OpenConnectionProfilesFile;
+			openFileDialog.Title = RALROVO.AlarmServer.DataModel.Resources.ConnectionProfilesEditorDialog.OpenConnectionProfilesFile;
 			openFileDialog.AddExtension = true;
 			openFileDialog.CheckFileExists = true;
-			openFileDialog.Filter = ConnectionProfilesEditorDialog.FileDialogFilter;
+			openFileDialog.Filter = RALROVO.AlarmServer.DataModel.Resources.ConnectionProfilesEditorDialog.FileDialogFilter;
 			openFileDialog.FilterIndex = 0;
 			openFileDialog.Multiselect = false;
 			openFileDialog.ValidateNames = true;

@@ -70,14 +70,14 @@ namespace RALROVO.AlarmServer.DataModel
                 if (item is Group)
                 {
 
-                    return Resources.UserSelectionDialog.UserGroups;
+                    return RALROVO.AlarmServer.DataModel.Resources.UserSelectionDialog.UserGroups;
 
                 }
 
                 else
                 {
 
-                    return Resources.UserSelectionDialog.Users;
+                    return RALROVO.AlarmServer.DataModel.Resources.UserSelectionDialog.Users;
 
                 }
 

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows.Controls;
 using RALROVO.DataModel;
-using RALROVO.DataModel.Base;
 
 namespace RALROVO.AlarmServer.DataModel
 {

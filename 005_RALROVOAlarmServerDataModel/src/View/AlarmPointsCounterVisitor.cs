@@ -28,7 +28,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 
             // Obtenemos el objeto que sirve de base a la vista del Itam
 
-            TreeDataModel itemViewOwner = o as TreeDataModel;
+            RALROVO.DataModel.TreeDataModel itemViewOwner = o as RALROVO.DataModel.TreeDataModel;
 
             // Each AlarmTreeItem successor counts 1, and each folder or tree successor adds its
             // view's stored count. A folder with 3 items and a subfolder holding 5 gets 8. This

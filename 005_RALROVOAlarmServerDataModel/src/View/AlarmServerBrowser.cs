@@ -196,9 +196,31 @@ namespace RALROVO.AlarmServer.DataModel.View
         public DataGrid dgAlarmPoints { get; set; }
 
         ObservableCollection<DataModelBase> m_SelectedItems = new ObservableCollection<DataModelBase>();
+        /// <summary>
+        /// The items selected in the view: tree nodes and alarm points of the data layer. The view
+        /// fills it, and the commands act on it.
+        /// </summary>
+        public ObservableCollection<DataModelBase> SelectedItems
+        {
+            get { return m_SelectedItems; }
+        }
 
-        TreeDataModel m_DoSelectItem;
-        public TreeDataModel DoSelectItem
+        DataModelBase m_SelectedItem;
+        /// <summary>
+        /// The item the view has focused, set by the view together with SelectedItems.
+        /// </summary>
+        public DataModelBase SelectedItem
+        {
+            get { return m_SelectedItem; }
+            set
+            {
+                m_SelectedItem = value;
+                RaisePropertyChanged("SelectedItem");
+            }
+        }
+
+        RALROVO.DataModel.TreeDataModel m_DoSelectItem;
+        public RALROVO.DataModel.TreeDataModel DoSelectItem
         {
             get
             {
@@ -329,25 +351,25 @@ namespace RALROVO.AlarmServer.DataModel.View
                 // stops at the first match.
                 foreach (var item in alarmServerBrowser.SelectedItems)
                 {
-                    if (item is AlarmPoint || item is AlarmTreeItem)
+                    if (item is AlarmPoint || item is Data.AlarmTreeItem)
                     {
                         e.CanExecute = true;
                         break;
                     }
-                    if (item is AlarmTreeFolder &&
-                        (item as AlarmTreeFolder).GetAlarmPointsFromAlarmTreeFolder().Count > 0)
+                    if (item is Data.AlarmTreeFolder &&
+                        (item as Data.AlarmTreeFolder).GetAlarmPointsFromAlarmTreeFolder().Count > 0)
                     {
                         e.CanExecute = true;
                         break;
                     }
-                    if (item is AlarmTree &&
-                        (item as AlarmTree).GetAlarmPointsFromAlarmTree().Count > 0)
+                    if (item is Data.AlarmTree &&
+                        (item as Data.AlarmTree).GetAlarmPointsFromAlarmTree().Count > 0)
                     {
                         e.CanExecute = true;
                         break;
                     }
-                    if (item is AlarmTreesRoot &&
-                        (item as AlarmTreesRoot).GetAlarmPointsFromAlarmTreesRoot().Count > 0)
+                    if (item is Data.AlarmTreesRoot &&
+                        (item as Data.AlarmTreesRoot).GetAlarmPointsFromAlarmTreesRoot().Count > 0)
                     {
                         e.CanExecute = true;
                         break;
@@ -401,25 +423,25 @@ namespace RALROVO.AlarmServer.DataModel.View
                 // available for the same selections.
                 foreach (var item in alarmServerBrowser.SelectedItems)
                 {
-                    if (item is AlarmPoint || item is AlarmTreeItem)
+                    if (item is AlarmPoint || item is Data.AlarmTreeItem)
                     {
                         e.CanExecute = true;
                         break;
                     }
-                    if (item is AlarmTreeFolder &&
-                        (item as AlarmTreeFolder).GetAlarmPointsFromAlarmTreeFolder().Count > 0)
+                    if (item is Data.AlarmTreeFolder &&
+                        (item as Data.AlarmTreeFolder).GetAlarmPointsFromAlarmTreeFolder().Count > 0)
                     {
                         e.CanExecute = true;
                         break;
                     }
-                    if (item is AlarmTree &&
-                        (item as AlarmTree).GetAlarmPointsFromAlarmTree().Count > 0)
+                    if (item is Data.AlarmTree &&
+                        (item as Data.AlarmTree).GetAlarmPointsFromAlarmTree().Count > 0)
                     {
                         e.CanExecute = true;
                         break;
                     }
-                    if (item is AlarmTreesRoot &&
-                        (item as AlarmTreesRoot).GetAlarmPointsFromAlarmTreesRoot().Count > 0)
+                    if (item is Data.AlarmTreesRoot &&
+                        (item as Data.AlarmTreesRoot).GetAlarmPointsFromAlarmTreesRoot().Count > 0)
                     {
                         e.CanExecute = true;
                         break;
@@ -540,7 +562,7 @@ namespace RALROVO.AlarmServer.DataModel.View
             public override void OnCanExecute(Object sender, CanExecuteRoutedEventArgs e, ICommandable target)
             {
                 AlarmServerBrowser alarmServerBrowser = target as AlarmServerBrowser;
-                TreeDataModel treeDataModel = alarmServerBrowser.SelectedItem as TreeDataModel;
+                RALROVO.DataModel.TreeDataModel treeDataModel = alarmServerBrowser.SelectedItem as RALROVO.DataModel.TreeDataModel;
                 AlarmPoint alarmPoint = alarmServerBrowser.SelectedItem as AlarmPoint;
                 e.CanExecute = false;
                 // Properties need exactly one selected item. A tree node qualifies unless it is
@@ -566,9 +588,9 @@ namespace RALROVO.AlarmServer.DataModel.View
                 // A tree item that wraps an alarm point shows the alarm point dialog, not the
                 // generic tree item dialog.
                 if (alarmPoint == null &&
-                    alarmServerBrowser.SelectedItem is AlarmTreeItem)
+                    alarmServerBrowser.SelectedItem is Data.AlarmTreeItem)
                 {
-                    alarmPoint = (alarmServerBrowser.SelectedItem as AlarmTreeItem).AlarmPoint;
+                    alarmPoint = (alarmServerBrowser.SelectedItem as Data.AlarmTreeItem).AlarmPoint;
                 }
                 if (alarmPoint != null)
                 {
@@ -608,13 +630,13 @@ namespace RALROVO.AlarmServer.DataModel.View
             public override void OnCanExecute(Object sender, CanExecuteRoutedEventArgs e, ICommandable target)
             {
                 AlarmServerBrowser alarmServerBrowser = target as AlarmServerBrowser;
-                TreeDataModel treeDataModel = alarmServerBrowser.SelectedItem as TreeDataModel;
+                RALROVO.DataModel.TreeDataModel treeDataModel = alarmServerBrowser.SelectedItem as RALROVO.DataModel.TreeDataModel;
                 AlarmPoint alarmPoint = alarmServerBrowser.SelectedItem as AlarmPoint;
                 e.CanExecute = false;
                 // A log is available only for a single alarm point, selected directly or through
                 // the tree item that wraps it.
                 if (alarmPoint != null ||
-                    treeDataModel is AlarmTreeItem)
+                    treeDataModel is Data.AlarmTreeItem)
                 {
                     e.CanExecute = true;
                 }
@@ -642,11 +664,11 @@ namespace RALROVO.AlarmServer.DataModel.View
             public override void OnCanExecute(Object sender, CanExecuteRoutedEventArgs e, ICommandable target)
             {
                 AlarmServerBrowser alarmServerBrowser = target as AlarmServerBrowser;
-                TreeDataModel treeDataModel = alarmServerBrowser.SelectedItem as TreeDataModel;
+                RALROVO.DataModel.TreeDataModel treeDataModel = alarmServerBrowser.SelectedItem as RALROVO.DataModel.TreeDataModel;
                 AlarmPoint alarmPoint = alarmServerBrowser.SelectedItem as AlarmPoint;
                 e.CanExecute = false;
                 if (alarmPoint != null ||
-                    treeDataModel is AlarmTreeItem)
+                    treeDataModel is Data.AlarmTreeItem)
                 {
                     e.CanExecute = true;
                 }
@@ -661,7 +683,7 @@ namespace RALROVO.AlarmServer.DataModel.View
                 // is an AlarmTreeItem.
                 if (alarmPoint == null)
                 {
-                    alarmPoint = (alarmServerBrowser.SelectedItem as AlarmTreeItem).AlarmPoint;
+                    alarmPoint = (alarmServerBrowser.SelectedItem as Data.AlarmTreeItem).AlarmPoint;
                 }
                 MessageLogDialog messageLogDialog = new MessageLogDialog
                 {
@@ -690,11 +712,11 @@ namespace RALROVO.AlarmServer.DataModel.View
             public override void OnCanExecute(Object sender, CanExecuteRoutedEventArgs e, ICommandable target)
             {
                 AlarmServerBrowser alarmServerBrowser = target as AlarmServerBrowser;
-                TreeDataModel treeDataModel = alarmServerBrowser.SelectedItem as TreeDataModel;
+                RALROVO.DataModel.TreeDataModel treeDataModel = alarmServerBrowser.SelectedItem as RALROVO.DataModel.TreeDataModel;
                 AlarmPoint alarmPoint = alarmServerBrowser.SelectedItem as AlarmPoint;
                 e.CanExecute = false;
                 if (alarmPoint != null ||
-                    treeDataModel is AlarmTreeItem)
+                    treeDataModel is Data.AlarmTreeItem)
                 {
                     e.CanExecute = true;
                 }
@@ -707,7 +729,7 @@ namespace RALROVO.AlarmServer.DataModel.View
                 alarmPoint = alarmServerBrowser.SelectedItem as AlarmPoint;
                 if (alarmPoint == null)
                 {
-                    alarmPoint = (alarmServerBrowser.SelectedItem as AlarmTreeItem).AlarmPoint;
+                    alarmPoint = (alarmServerBrowser.SelectedItem as Data.AlarmTreeItem).AlarmPoint;
                 }
                 MessageLogDialog messageLogDialog = new MessageLogDialog
                 {
@@ -735,11 +757,11 @@ namespace RALROVO.AlarmServer.DataModel.View
             public override void OnCanExecute(Object sender, CanExecuteRoutedEventArgs e, ICommandable target)
             {
                 AlarmServerBrowser alarmServerBrowser = target as AlarmServerBrowser;
-                TreeDataModel treeDataModel = alarmServerBrowser.SelectedItem as TreeDataModel;
+                RALROVO.DataModel.TreeDataModel treeDataModel = alarmServerBrowser.SelectedItem as RALROVO.DataModel.TreeDataModel;
                 AlarmPoint alarmPoint = alarmServerBrowser.SelectedItem as AlarmPoint;
                 e.CanExecute = false;
                 if (alarmPoint != null ||
-                    treeDataModel is AlarmTreeItem)
+                    treeDataModel is Data.AlarmTreeItem)
                 {
                     e.CanExecute = true;
                 }
@@ -752,7 +774,7 @@ namespace RALROVO.AlarmServer.DataModel.View
                 alarmPoint = alarmServerBrowser.SelectedItem as AlarmPoint;
                 if (alarmPoint == null)
                 {
-                    alarmPoint = (alarmServerBrowser.SelectedItem as AlarmTreeItem).AlarmPoint;
+                    alarmPoint = (alarmServerBrowser.SelectedItem as Data.AlarmTreeItem).AlarmPoint;
                 }
                 MessageLogDialog messageLogDialog = new MessageLogDialog
                 {
@@ -864,7 +886,7 @@ namespace RALROVO.AlarmServer.DataModel.View
                 // Assigning the parameter and then null raises two change notifications. The view
                 // reacts to the first one, and the reset makes a later request for the same item
                 // register as a change again.
-                alarmServerBrowser.DoSelectItem = e.Parameter as TreeDataModel;
+                alarmServerBrowser.DoSelectItem = e.Parameter as RALROVO.DataModel.TreeDataModel;
                 // Leave this reset in place. Without it, selecting the same item twice would store
                 // an unchanged value, and the second request might not reach the view.
                 alarmServerBrowser.DoSelectItem = null;
@@ -905,9 +927,9 @@ namespace RALROVO.AlarmServer.DataModel.View
             List<AlarmPoint> alarmPoints = new List<AlarmPoint>();
             foreach (var item in this.SelectedItems)
             {
-                if (item is AlarmTreeItem)
+                if (item is Data.AlarmTreeItem)
                 {
-                    alarmPoints.Add((item as AlarmTreeItem).AlarmPoint);
+                    alarmPoints.Add((item as Data.AlarmTreeItem).AlarmPoint);
                 }
                     
                 if (item is AlarmPoint)
@@ -1038,7 +1060,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 
                 // The whole alarm tree root is the selection for the initial queries. It gives one
                 // set of packages, which both queries share.
-                List<AlarmTreesRoot> alarmTreesRoot = new List<AlarmTreesRoot> { alarmServerBrowser.AlarmServerConfiguration.AlarmTrees };
+                List<Data.AlarmTreesRoot> alarmTreesRoot = new List<Data.AlarmTreesRoot> { alarmServerBrowser.AlarmServerConfiguration.AlarmTrees };
                 List<AlarmPointsPackage> alarmPointsPackages =
                     AlarmTreeHelpers.GetAlarmPointPackages(alarmTreesRoot);
                 // The initial window is the last hour in UTC: TimeSpan(0, 1, 0, 0) is 0 days, 1
@@ -1046,7 +1068,7 @@ namespace RALROVO.AlarmServer.DataModel.View
                 // Each DateTime.UtcNow call is read separately, so the bounds can differ by a few
                 // milliseconds.
                 History.AddHistoryQuery(
-                    AlarmTreeHelpers.GetName(new List<AlarmTreesRoot> { alarmServerBrowser.AlarmServerConfiguration.AlarmTrees }),
+                    AlarmTreeHelpers.GetName(new List<Data.AlarmTreesRoot> { alarmServerBrowser.AlarmServerConfiguration.AlarmTrees }),
                     alarmPointsPackages,
                     TimePeriod.From,
                     DateTime.UtcNow - new TimeSpan(0, 1, 0, 0),
@@ -1054,7 +1076,7 @@ namespace RALROVO.AlarmServer.DataModel.View
                 // Actual alarms get the same one-hour window and packages as the history query
                 // above.
                 ActualAlarms.AddActualAlarmsQuery(
-                    AlarmTreeHelpers.GetName(new List<AlarmTreesRoot> { alarmServerBrowser.AlarmServerConfiguration.AlarmTrees }),
+                    AlarmTreeHelpers.GetName(new List<Data.AlarmTreesRoot> { alarmServerBrowser.AlarmServerConfiguration.AlarmTrees }),
                     alarmPointsPackages,
                     TimePeriod.From,
                     DateTime.UtcNow - new TimeSpan(0, 1, 0, 0),

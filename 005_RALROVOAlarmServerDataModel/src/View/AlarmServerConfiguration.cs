@@ -50,7 +50,7 @@ namespace RALROVO.AlarmServer.DataModel.View
                 // Select the first tree on loading
                 if (m_AlarmTrees != null)
                 {
-                    IEnumerator<TreeDataModel> treeEnumerator = m_AlarmTrees.ChildNodes.GetEnumerator();
+                    IEnumerator<RALROVO.DataModel.TreeDataModel> treeEnumerator = m_AlarmTrees.ChildNodes.GetEnumerator();
                     if (treeEnumerator.MoveNext())
                     {
                         // If the first child is not a Data.AlarmTree, the cast yields null and the
@@ -154,7 +154,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 
         #endregion
         
-        public Core.Access.Server.ServerIdentity AlarmServerIdentity { get { if (m_AlarmServerConfiguration != null)return m_AlarmServerConfiguration.AlarmServerIdentity; return null; } }
+        public RALROVO.Core.Access.Server.ServerIdentity AlarmServerIdentity { get { if (m_AlarmServerConfiguration != null)return m_AlarmServerConfiguration.AlarmServerIdentity; return null; } }
 
         #endregion
 
@@ -256,11 +256,11 @@ namespace RALROVO.AlarmServer.DataModel.View
         /// </summary>
         public bool IsServerIdentityFilled()
         {
-            if (m_AlarmServerConfiguration == null)
+            // A new configuration has no identity until one is downloaded.
+            if (m_AlarmServerConfiguration == null || m_AlarmServerConfiguration.AlarmServerIdentity == null)
             {
                 return false;
             }
-            // AlarmServerIdentity is assumed non-null here once a configuration exists.
             if (m_AlarmServerConfiguration.AlarmServerIdentity.Uri == null)
             {
                 return false;
@@ -330,12 +330,12 @@ namespace RALROVO.AlarmServer.DataModel.View
         #region UndoRedo Management
 
         /// <summary>
-        /// Undo and redo act on the data configuration's undo manager and require a configuration
-        /// to be set.
+        /// Undo and redo act on the data configuration's undo manager; with no configuration set
+        /// there is nothing to undo or redo.
         /// </summary>
         public bool CanUndo()
         {
-            return m_AlarmServerConfiguration.UndoManager.CanUndo();
+            return m_AlarmServerConfiguration != null && m_AlarmServerConfiguration.UndoManager.CanUndo();
         }
 
         public void Undo()
@@ -345,7 +345,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 
         public bool CanRedo()
         {
-            return m_AlarmServerConfiguration.UndoManager.CanRedo();
+            return m_AlarmServerConfiguration != null && m_AlarmServerConfiguration.UndoManager.CanRedo();
         }
 
         public void Redo()

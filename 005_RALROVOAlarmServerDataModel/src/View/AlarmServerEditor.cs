@@ -13,6 +13,7 @@ using RALROVO.Core.Access.Server;
 using RALROVO.ApplicationModel;
 using RALROVO.Controls.Wpf;
 using RALROVO.DataModel;
+using RALROVO.DataModel.Helpers;
 using RALROVO.AlarmServer.ApplicationModel;
 using RALROVO.AlarmServer.DataModel.Data;
 using RALROVO.AlarmServer.Shared;
@@ -111,7 +112,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 				{
 					// The download runs on the UI thread with the address, user and password typed
 					// into the dialog. The window blocks until it returns.
-					var domainServerConfiguration = new DomainServerConfiguration(RALROVO.AlarmServer.DataModel.Core.DomainServerConfiguration.DownloadData(downloadConfigurationDialog.DomainServer_Address, downloadConfigurationDialog.DomainServer_UserName, downloadConfigurationDialog.DomainServer_Password));
+					var domainServerConfiguration = new Data.DomainServerConfiguration(RALROVO.AlarmServer.DataModel.Core.DomainServerConfiguration.DownloadData(downloadConfigurationDialog.DomainServer_Address, downloadConfigurationDialog.DomainServer_UserName, downloadConfigurationDialog.DomainServer_Password));
 					alarmServerEditorConfiguration.DomainServerConfiguration = domainServerConfiguration;
 
 					view_AlarmServerEditor.DomainServerConfiguration.SetDomainServerConfiguration(alarmServerEditorConfiguration.DomainServerConfiguration);
@@ -119,7 +120,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 
 				// A blank alarm configuration is set whether or not the domain download took
 				// place.
-				alarmServerEditorConfiguration.AlarmServerConfiguration = new AlarmServerConfiguration();
+				alarmServerEditorConfiguration.AlarmServerConfiguration = new Data.AlarmServerConfiguration();
 				view_AlarmServerEditor.AlarmServerConfiguration.SetAlarmServerConfiguration(alarmServerEditorConfiguration.AlarmServerConfiguration);
 				view_AlarmServerEditor.History.SetHistory(alarmServerEditorConfiguration.History);
 				// DataLoaded gates Save, Save As and Upload. It is never set back to false in the
@@ -346,8 +347,8 @@ namespace RALROVO.AlarmServer.DataModel.View
 						view_AlarmServerEditor.m_AlarmServerEditor = alarmServerEditorConfiguration;
 					}
 
-					// Stays null when the domain server is not checked. The null is still passed
-					// into the work item array below, so GroupWorkItem has to accept null members.
+					// Stays null when the domain server is not checked; it is then left out of the
+					// work items below, since GroupWorkItem takes no null members.
 					RALROVO.AlarmServer.ApplicationModel.DomainServerConfigurationDownloadWorker domainServerConfigurationDownloadWorker = null;
 					if (selectConnectionProfileDialog.SelectedConnectionProfile.IsServerIdentityChecked("DomainServer") == true)
 					{
@@ -361,14 +362,14 @@ namespace RALROVO.AlarmServer.DataModel.View
 					if (selectConnectionProfileDialog.SelectedConnectionProfile.IsServerIdentityChecked("AlarmServer") == true)
 					{
 						alarmServerIdentity = selectConnectionProfileDialog.SelectedConnectionProfile.GetServerIdentity("AlarmServer");
-						// The password is wrapped with encoding None, and the same plain text goes
+						// The password is wrapped with encoding PlainText, and the same plain text goes
 						// into the client credentials below. Both must agree on the encoding.
-						var identity = new RALROVO.Core.Access.Server.ServerIdentity(alarmServerIdentity.Address, alarmServerIdentity.UserName, new RALROVO.Core.Access.Server.PasswordEntry(RALROVO.Core.Access.Server.PasswordEncoding.None, alarmServerIdentity.Password));
+						var identity = new RALROVO.Core.Access.Server.ServerIdentity(alarmServerIdentity.Address, alarmServerIdentity.UserName, new RALROVO.Core.Access.Server.PasswordEntry(RALROVO.Core.Access.Server.PasswordEncoding.PlainText, alarmServerIdentity.Password));
 						var alarmServerClient = new RALROVO.AlarmServer.ServerAccess.AlarmServerClient("AlarmServerAccess", new Uri(identity.Uri), true);
-						RALROVO.Core.Access.Client.ServerCredentials credentials = new RALROVO.Core.Access.Client.ServerCredentials { Name = identity.Name, Password = identity.Password.Text, PasswordEncoding = PasswordEncoding.None };
+						RALROVO.Core.Access.Client.ServerCredentials credentials = new RALROVO.Core.Access.Client.ServerCredentials { Name = identity.Name, Password = identity.Password.Text, PasswordEncoding = PasswordEncoding.PlainText };
 						((RALROVO.Core.Access.Client.GenericServerClient)alarmServerClient).Credentials = credentials;
 						alarmServerConfigurationDownloadWorker = new AlarmServerConfigurationDownloadWorker(alarmServerClient);
-						var progressDialog = new ProgressDialogV2(new GroupWorkItem(new IWorkItem[] { alarmServerConfigurationDownloadWorker, domainServerConfigurationDownloadWorker }));
+						var progressDialog = new ProgressDialogV2(new GroupWorkItem(new IWorkItem[] { alarmServerConfigurationDownloadWorker, domainServerConfigurationDownloadWorker }.Where(workItem => workItem != null)));
 						progressDialog.Owner = System.Windows.Application.Current.Windows[0];
 						progressDialog.Width = 300.0;
 						progressDialog.CloseWhenFinished = true;
@@ -396,7 +397,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 
 							alarmServerEditorConfiguration.AlarmPointsRecordUpdater = new RALROVO.AlarmServer.DataModel.Data.AlarmPointsUpdater(core_AlarmServerConfiguration.AlarmServerIdentity);
 
-							alarmServerEditorConfiguration.AlarmServerConfiguration = new AlarmServerConfiguration(core_AlarmServerConfiguration, alarmServerEditorConfiguration.AlarmPointsRecordUpdater);
+							alarmServerEditorConfiguration.AlarmServerConfiguration = new Data.AlarmServerConfiguration(core_AlarmServerConfiguration, alarmServerEditorConfiguration.AlarmPointsRecordUpdater);
 							// Every downloaded point is activated so that it takes part in live
 							// updates through the updater created above.
 							foreach (RALROVO.AlarmServer.DataModel.Data.AlarmPoint item in alarmServerEditorConfiguration.AlarmServerConfiguration.AlarmPoints)
@@ -407,7 +408,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 							// History is built after the configuration and shares the same
 							// updater. It has to come after the configuration exists because it
 							// takes that configuration as input.
-							alarmServerEditorConfiguration.History = new History(alarmServerEditorConfiguration.AlarmServerConfiguration, alarmServerEditorConfiguration.AlarmPointsRecordUpdater);
+							alarmServerEditorConfiguration.History = new Data.History(alarmServerEditorConfiguration.AlarmServerConfiguration, alarmServerEditorConfiguration.AlarmPointsRecordUpdater);
 
 							view_AlarmServerEditor.AlarmServerConfiguration.SetAlarmServerConfiguration(alarmServerEditorConfiguration.AlarmServerConfiguration);
 							view_AlarmServerEditor.History.SetHistory(alarmServerEditorConfiguration.History);
@@ -489,9 +490,9 @@ namespace RALROVO.AlarmServer.DataModel.View
 					var alarmServerIdentity = selectConnectionProfileDialog.SelectedConnectionProfile.GetServerIdentity("AlarmServer");
 
 					var alarmServerEditorConfiguration = view_AlarmServerEditor.m_AlarmServerEditor;
-					var identity = new RALROVO.Core.Access.Server.ServerIdentity(alarmServerIdentity.Address, alarmServerIdentity.UserName, new RALROVO.Core.Access.Server.PasswordEntry(RALROVO.Core.Access.Server.PasswordEncoding.None, alarmServerIdentity.Password));
+					var identity = new RALROVO.Core.Access.Server.ServerIdentity(alarmServerIdentity.Address, alarmServerIdentity.UserName, new RALROVO.Core.Access.Server.PasswordEntry(RALROVO.Core.Access.Server.PasswordEncoding.PlainText, alarmServerIdentity.Password));
 					var alarmServerClient = new RALROVO.AlarmServer.ServerAccess.AlarmServerClient("AlarmServerAccess", new Uri(identity.Uri), true);
-					RALROVO.Core.Access.Client.ServerCredentials credentials = new RALROVO.Core.Access.Client.ServerCredentials { Name = identity.Name, Password = identity.Password.Text, PasswordEncoding = PasswordEncoding.None };
+					RALROVO.Core.Access.Client.ServerCredentials credentials = new RALROVO.Core.Access.Client.ServerCredentials { Name = identity.Name, Password = identity.Password.Text, PasswordEncoding = PasswordEncoding.PlainText };
 					((RALROVO.Core.Access.Client.GenericServerClient)alarmServerClient).Credentials = credentials;
 					// The uploaded data is taken from GetAlarmServerEditorConfiguration rather
 					// than from the view's own AlarmServerConfiguration.
@@ -619,7 +620,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 
 				foreach (var selectedItem in view_AlarmServerEditor.SelectedItems)
 				{
-					if (selectedItem is RALROVO.AlarmServer.DataModel.Data.AlarmPoint || selectedItem is AlarmTreeItem)
+					if (selectedItem is RALROVO.AlarmServer.DataModel.Data.AlarmPoint || selectedItem is RALROVO.AlarmServer.DataModel.Data.AlarmTreeItem)
 					{
 						e.CanExecute = true;
 						return;
@@ -703,7 +704,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 					{
 						alarmPoints.Add(selectedItem as RALROVO.AlarmServer.DataModel.Data.AlarmPoint);
 					}
-					if (selectedItem is AlarmTreeItem)
+					if (selectedItem is RALROVO.AlarmServer.DataModel.Data.AlarmTreeItem)
 					{
 						alarmPoints.Add((selectedItem as RALROVO.AlarmServer.DataModel.Data.AlarmTreeItem).AlarmPoint);
 					}
@@ -1151,23 +1152,24 @@ namespace RALROVO.AlarmServer.DataModel.View
 				connectionSettingsDialog.SCADAServer_Hide = true;
 				connectionSettingsDialog.DomainServer_ShowOptionalCheckbox = false;
 				// Each field is filled in only when a value exists, so the dialog keeps its own
-				// defaults for missing parts.
-				if (view_AlarmServerEditor.m_AlarmServerEditor.AlarmServerConfiguration.DomainServerIdentity.Uri != null)
+				// defaults for missing parts; a new configuration has no identity yet.
+				var domainServerIdentity = view_AlarmServerEditor.m_AlarmServerEditor.AlarmServerConfiguration.DomainServerIdentity;
+				if (domainServerIdentity != null && domainServerIdentity.Uri != null)
 				{
-					connectionSettingsDialog.DomainServer_Address = view_AlarmServerEditor.m_AlarmServerEditor.AlarmServerConfiguration.DomainServerIdentity.Uri;
+					connectionSettingsDialog.DomainServer_Address = domainServerIdentity.Uri;
 				}
-				if (view_AlarmServerEditor.m_AlarmServerEditor.AlarmServerConfiguration.DomainServerIdentity.Name != null)
+				if (domainServerIdentity != null && domainServerIdentity.Name != null)
 				{
-					connectionSettingsDialog.DomainServer_UserName = view_AlarmServerEditor.m_AlarmServerEditor.AlarmServerConfiguration.DomainServerIdentity.Name;
+					connectionSettingsDialog.DomainServer_UserName = domainServerIdentity.Name;
 				}
-				if (view_AlarmServerEditor.m_AlarmServerEditor.AlarmServerConfiguration.DomainServerIdentity.Password.Text != null)
+				if (domainServerIdentity != null && domainServerIdentity.Password.Text != null)
 				{
-					connectionSettingsDialog.DomainServer_Password = view_AlarmServerEditor.m_AlarmServerEditor.AlarmServerConfiguration.DomainServerIdentity.Password.Text;
+					connectionSettingsDialog.DomainServer_Password = domainServerIdentity.Password.Text;
 				}
 
 				if (connectionSettingsDialog.ShowDialog() == true)
 				{
-					// The new identity is stored with encoding None, in the same way as identities
+					// The new identity is stored with encoding PlainText, in the same way as identities
 					// built during download and upload.
 					view_AlarmServerEditor.SetDomainServerIdentity(connectionSettingsDialog.DomainServer_Address, connectionSettingsDialog.DomainServer_UserName, connectionSettingsDialog.DomainServer_Password);
 				}
@@ -1935,6 +1937,36 @@ namespace RALROVO.AlarmServer.DataModel.View
 
 		private ObservableCollection<RALROVO.DataModel.DataModelBase> m_SelectedItems = new ObservableCollection<RALROVO.DataModel.DataModelBase>();
 
+		/// <summary>
+		/// The items selected in the view: tree nodes and alarm points of the data layer. The view
+		/// fills it, and the commands act on it.
+		/// </summary>
+		public ObservableCollection<RALROVO.DataModel.DataModelBase> SelectedItems
+		{
+			get
+			{
+				return m_SelectedItems;
+			}
+		}
+
+		private RALROVO.DataModel.DataModelBase m_SelectedItem;
+
+		/// <summary>
+		/// The item the view has focused, set by the view together with SelectedItems.
+		/// </summary>
+		public RALROVO.DataModel.DataModelBase SelectedItem
+		{
+			get
+			{
+				return m_SelectedItem;
+			}
+			set
+			{
+				m_SelectedItem = value;
+				RaisePropertyChanged("SelectedItem");
+			}
+		}
+
 		private RALROVO.DataModel.TreeDataModel m_DoSelectItem;
 
 		public RALROVO.DataModel.TreeDataModel DoSelectItem
@@ -1968,7 +2000,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 		/// </summary>
 		public void SetDomainServerIdentity(string address, string userName, string password)
 		{
-			var domainServerIdentity = new RALROVO.Core.Access.Server.ServerIdentity(address, userName, new RALROVO.Core.Access.Server.PasswordEntry(RALROVO.Core.Access.Server.PasswordEncoding.None, password));
+			var domainServerIdentity = new RALROVO.Core.Access.Server.ServerIdentity(address, userName, new RALROVO.Core.Access.Server.PasswordEntry(RALROVO.Core.Access.Server.PasswordEncoding.PlainText, password));
 			m_AlarmServerEditor.AlarmServerConfiguration.DomainServerIdentity = domainServerIdentity;
 		}
 

@@ -1,6 +1,5 @@
 using RALROVO.AlarmServer.DataModel.Data;
 using System.Xml.Serialization;
-using RALROVO.AlarmServer.DataModel.Utility;
 using System.Collections.ObjectModel;
 
 namespace RALROVO.AlarmServer.DataModel.View

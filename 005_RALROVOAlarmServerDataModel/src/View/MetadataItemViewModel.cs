@@ -1,4 +1,3 @@
-using RALROVO.Core.CastleExtension;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.DataModel;
 

@@ -51,7 +51,7 @@ namespace RALROVO.AlarmServer.DataModel.View
 		/// Ids missing from the configuration are skipped. The list is built first and assigned
 		/// once, so the screen sees one change.
 		/// </summary>
-		public void Update(AlarmServerConfiguration alarmServerConfiguration)
+		public void Update(Data.AlarmServerConfiguration alarmServerConfiguration)
 		{
 			ObservableCollection<Data.AlarmPoint> alarmPoints = new ObservableCollection<Data.AlarmPoint>();
 
@@ -76,7 +76,7 @@ namespace RALROVO.AlarmServer.DataModel.View
         /// </summary>
         private void ap_AlarmPointUpdatedEvent(object sender, AlarmPointUpdatedEventArgs e)
         {
-            AlarmState newGlobalState = AlarmState.GetWrapper(State.OK);
+            AlarmState newGlobalState = AlarmState.GetWrapper(State.Ok);
             foreach (Data.AlarmPoint ap in AlarmPoints)
             {
                 int curApStatePriority = GetAlarmStatePriority(ap.GenericState);
@@ -87,19 +87,19 @@ namespace RALROVO.AlarmServer.DataModel.View
                     switch (curApStatePriority)
                     {
                         case 666:
-                            newGlobalState = AlarmState.GetWrapper(State.ACTIVE);
+                            newGlobalState = AlarmState.GetWrapper(State.Active);
                             break;
                         case 333:
-                            newGlobalState = AlarmState.GetWrapper(State.ACKNOWLEDGED);
+                            newGlobalState = AlarmState.GetWrapper(State.Acknowledged);
                             break;
                         case 111:
-                            newGlobalState = AlarmState.GetWrapper(State.MEMORY);
+                            newGlobalState = AlarmState.GetWrapper(State.Memory);
                             break;
                         case 7:
-                            newGlobalState = AlarmState.GetWrapper(State.UNKNOWN);
+                            newGlobalState = AlarmState.GetWrapper(State.Unknown);
                             break;
                         default:
-                            newGlobalState = AlarmState.GetWrapper(State.OK);
+                            newGlobalState = AlarmState.GetWrapper(State.Ok);
                             break;
 
                     }
