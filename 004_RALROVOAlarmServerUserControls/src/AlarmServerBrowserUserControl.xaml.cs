@@ -12,8 +12,11 @@ using RALROVO.AlarmServer.DataModel.View;
 using System.ComponentModel;
 using RALROVO.Controls.Wpf.TreeListView;
 using System.Linq;
-using RALROVO.Core.Messaging;
-using RALROVO.DataModel.DataAccess;
+using AlarmPoint = RALROVO.AlarmServer.DataModel.Data.AlarmPoint;
+using AlarmServerBrowser = RALROVO.AlarmServer.DataModel.View.AlarmServerBrowser;
+using AlarmTreeItem = RALROVO.AlarmServer.DataModel.Data.AlarmTreeItem;
+using HistoryQuery = RALROVO.AlarmServer.DataModel.View.HistoryQuery;
+using TreeDataModel = RALROVO.DataModel.TreeDataModel;
 
 
 namespace RALROVO.AlarmServer.UserControls
@@ -38,6 +41,12 @@ namespace RALROVO.AlarmServer.UserControls
             // view must react to this property's notifications.
             this.AlarmServerBrowser.PropertyChanged += new PropertyChangedEventHandler(AlarmServerBrowser_PropertyChanged);
 
+            // The commands run against the view model, whichever element inside raises them.
+            foreach (CommandModel commandModel in this.AlarmServerBrowser.Commands)
+            {
+                this.CommandBindings.Add(commandModel.CreateCommandBinding(this.AlarmServerBrowser));
+            }
+
             this.DataContext = this;
         }
 
@@ -51,6 +60,11 @@ namespace RALROVO.AlarmServer.UserControls
                         SetLayout();
                         break;
                     }
+                case "DoSelectItem":
+                    {
+                        this.tlvAlarmPoints.SelectTreeDataModelItem(this.AlarmServerBrowser.DoSelectItem);
+                        break;
+                    }
             }
         }
 
@@ -62,7 +76,7 @@ namespace RALROVO.AlarmServer.UserControls
         {
             switch (this.AlarmServerBrowser.Layout)
             {
-                case DataModel.View.Layout.Classic:
+                case DataModel.View.Layout.Default:
                     {
                         // An empty tab means the grid currently sits in the top grid; it must be
                         // removed there first, since an element can have only one logical parent.
@@ -73,7 +87,7 @@ namespace RALROVO.AlarmServer.UserControls
                         }
                         break;
                     }
-                case DataModel.View.Layout.Kolar:
+                case DataModel.View.Layout.Simple:
                     {
                         if (this.tiAlarmPoints.Content != null)
                         {
@@ -136,6 +150,37 @@ namespace RALROVO.AlarmServer.UserControls
             }
         }
         #region Event handlers
+        private void tlv_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            SetSelection(e.NewValue, new object[] { e.NewValue });
+        }
+
+        /// <summary>
+        /// Passes the selection of the alarm point grid, or of a query's grid inside a tab, to the
+        /// view model; selections of other controls in the cells are not the grid's.
+        /// </summary>
+        private void dg_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            DataGrid dataGrid = e.OriginalSource as DataGrid;
+            if (dataGrid != null)
+            {
+                SetSelection(dataGrid.SelectedItem, dataGrid.SelectedItems);
+            }
+        }
+
+        /// <summary>
+        /// The commands act on SelectedItems and SelectedItem: alarm points and tree nodes only.
+        /// </summary>
+        private void SetSelection(object selectedItem, System.Collections.IEnumerable selectedItems)
+        {
+            this.AlarmServerBrowser.SelectedItems.Clear();
+            foreach (DataModelBase item in selectedItems.OfType<DataModelBase>())
+            {
+                this.AlarmServerBrowser.SelectedItems.Add(item);
+            }
+            this.AlarmServerBrowser.SelectedItem = selectedItem as DataModelBase;
+        }
+
         private void tlvAlarmPoints_ShowColumnsDialogButton_Click(object sender, RoutedEventArgs e)
         {
             // The button's Tag is bound to the tree list view, so the dialog edits that control's

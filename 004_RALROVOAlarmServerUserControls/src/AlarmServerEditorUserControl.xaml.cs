@@ -7,13 +7,13 @@ using RALROVO.DataModel;
 using RALROVO.Controls.Wpf.TreeListView;
 using RALROVO.Controls.Wpf.TreeListView.Behaviours;
 using RALROVO.DataModel.Helpers;
-using RALROVO.DataModel.DataAccess;
 using System.Runtime.CompilerServices;
 using System.Linq.Expressions;
 using System.Linq;
 using RALROVO.Controls.Wpf;
-
-using RALROVO.AlarmServer.DataModel.Helpers;
+using AlarmServerEditor = RALROVO.AlarmServer.DataModel.View.AlarmServerEditor;
+using HistoryQuery = RALROVO.AlarmServer.DataModel.View.HistoryQuery;
+using TreeDataModel = RALROVO.DataModel.TreeDataModel;
 
 namespace RALROVO.AlarmServer.UserControls
 {
@@ -22,6 +22,11 @@ namespace RALROVO.AlarmServer.UserControls
     /// </summary>
     public partial class AlarmServerEditorUserControl : UserControl
     {
+        /// <summary>
+        /// The tree list of the content template, kept when it is loaded.
+        /// </summary>
+        private RALROVO.Controls.Wpf.TreeListView.TreeListView m_TreeListView;
+
         public AlarmServerEditorUserControl()
         {
             InitializeComponent();
@@ -29,7 +34,57 @@ namespace RALROVO.AlarmServer.UserControls
             // The editor view model becomes the DataContext, which the XAML's ContentControl shows
             // through its template.
             AlarmServerEditor alarmServerEditor = new AlarmServerEditor();
+            // The commands run against the view model, whichever element inside raises them.
+            foreach (CommandModel commandModel in alarmServerEditor.Commands)
+            {
+                this.CommandBindings.Add(commandModel.CreateCommandBinding(alarmServerEditor));
+            }
+            // The SelectItem command asks the view to select a node through DoSelectItem.
+            alarmServerEditor.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "DoSelectItem" && m_TreeListView != null)
+                {
+                    m_TreeListView.SelectTreeDataModelItem(alarmServerEditor.DoSelectItem);
+                }
+            };
             this.DataContext = alarmServerEditor;
+        }
+
+        private void tlvAlarmPoints_Loaded(object sender, RoutedEventArgs e)
+        {
+            m_TreeListView = sender as RALROVO.Controls.Wpf.TreeListView.TreeListView;
+        }
+
+        private void tlv_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            SetSelection(e.NewValue, new object[] { e.NewValue });
+        }
+
+        /// <summary>
+        /// Passes the selection of the alarm point grid, or of a query's grid inside a tab, to the
+        /// view model; selections of other controls in the cells are not the grid's.
+        /// </summary>
+        private void dg_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            DataGrid dataGrid = e.OriginalSource as DataGrid;
+            if (dataGrid != null)
+            {
+                SetSelection(dataGrid.SelectedItem, dataGrid.SelectedItems);
+            }
+        }
+
+        /// <summary>
+        /// The commands act on SelectedItems and SelectedItem: alarm points and tree nodes only.
+        /// </summary>
+        private void SetSelection(object selectedItem, System.Collections.IEnumerable selectedItems)
+        {
+            AlarmServerEditor alarmServerEditor = this.DataContext as AlarmServerEditor;
+            alarmServerEditor.SelectedItems.Clear();
+            foreach (DataModelBase item in selectedItems.OfType<DataModelBase>())
+            {
+                alarmServerEditor.SelectedItems.Add(item);
+            }
+            alarmServerEditor.SelectedItem = selectedItem as DataModelBase;
         }
 
 

@@ -2,6 +2,7 @@ using RALROVO.AlarmServer.DataModel.Data;
 using RALROVO.AlarmServer.DataModel.View;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Persistence.Serialization;
+using HistoryQuery = RALROVO.AlarmServer.DataModel.View.HistoryQuery;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,8 +56,8 @@ namespace RALROVO.AlarmServer.UserControls
 
         #region SelectedItems
 
-        public static readonly DependencyProperty SlectedItemsProperty =
-            DependencyProperty.Register("SlectedItems",
+        public static readonly DependencyProperty SelectedItemsProperty =
+            DependencyProperty.Register("SelectedItems",
             typeof(IList), typeof(HistoryQueryUserControl),
             new UIPropertyMetadata(null));
 
@@ -64,11 +65,11 @@ namespace RALROVO.AlarmServer.UserControls
         {
             get
             {
-                return (IList)GetValue(SlectedItemsProperty);
+                return (IList)GetValue(SelectedItemsProperty);
             }
             set
             {
-                SetValue(SlectedItemsProperty, value);
+                SetValue(SelectedItemsProperty, value);
             }
         }
 
