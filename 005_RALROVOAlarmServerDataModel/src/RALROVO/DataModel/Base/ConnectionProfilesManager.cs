@@ -1,10 +1,12 @@
 using System.Collections.ObjectModel;
 using System.Linq;
+using RALROVO.Dialogs.Wpf;
 
 namespace RALROVO.DataModel.Base
 {
     /// <summary>
-    /// The connection profiles a user keeps, each under its own name.
+    /// The connection profiles a user keeps, each under its own name; the profiles are those of the connection
+    /// dialog.
     /// </summary>
     public class ConnectionProfilesManager
     {
