@@ -18,6 +18,12 @@ namespace RALROVO.Tests.AlarmServerDataModel
     /// </summary>
     internal static class AlarmServers
     {
+        /// <summary>
+        /// The test classes that make alarm points run one after another: every alarm point shares one cache of
+        /// alarm states (AlarmState.GetWrapper), which its threads fill without a lock.
+        /// </summary>
+        public const string AlarmPointsCollection = "Alarm points";
+
         private static readonly string s_Folder;
 
         /// <summary>

@@ -18,6 +18,7 @@ namespace RALROVO.Tests.AlarmServerDataModel
     /// Data.AlarmServerConfiguration and Data.HistoryQuery need WPF's dispatcher, so the tests join the points,
     /// the updater and the history points as those classes do.
     /// </summary>
+    [Collection(AlarmServers.AlarmPointsCollection)]
     public class BrowserTests : IDisposable
     {
         private readonly string m_Address = AlarmServers.NewAddress("AlarmServer");

@@ -21,6 +21,7 @@ namespace RALROVO.Tests.AlarmServerDataModel
     /// The Editor's configuration as it goes to and comes from the alarm server stand-in, and as it is kept in the
     /// Editor's document.
     /// </summary>
+    [Collection(AlarmServers.AlarmPointsCollection)]
     public class ConfigurationTests
     {
         private static readonly DateTime s_Time = new DateTime(2024, 3, 1, 8, 0, 0, DateTimeKind.Utc);
