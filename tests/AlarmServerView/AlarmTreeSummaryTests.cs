@@ -15,6 +15,7 @@ namespace RALROVO.Tests.AlarmServerView
     /// the data tree (the timers themselves need the WPF dispatcher); the results land on the views
     /// that ViewsManager keeps for the data nodes.
     /// </summary>
+    [Collection(AlarmServerDataModel.AlarmServers.AlarmPointsCollection)]
     public class AlarmTreeSummaryTests
     {
         private readonly Data.AlarmTreesRoot m_Root = new Data.AlarmTreesRoot(null);
