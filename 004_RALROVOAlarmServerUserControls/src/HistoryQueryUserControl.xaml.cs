@@ -177,13 +177,15 @@ namespace RALROVO.AlarmServer.UserControls
         {
             var dpd = DependencyPropertyDescriptor.FromProperty(DataContextProperty, typeof(HistoryQueryUserControl));
             // Each time DataContext changes to a HistoryQuery, that query gets a back reference to
-            // this control. A DataContext of any other type leaves the previous query's reference
-            // in place.
+            // this control, and its view gets this control's grouping and sorting, which a SortType
+            // set before the DataContext could not reach. A DataContext of any other type leaves the
+            // previous query's reference in place.
             dpd.AddValueChanged(this, (d, e) =>
             {
                 var historyQuery = this.DataContext as RALROVO.AlarmServer.DataModel.View.HistoryQuery;
                 if (historyQuery != null)
                     historyQuery.HistoryQueryUserControl = this;
+                SetGroupingAndSorting();
             });
         }
 
