@@ -16,7 +16,9 @@ namespace RALROVO.AlarmServer.DataModel
         public MetadataItemEditDialog()
         {
             this.InitializeComponent();
-            this.DataContext = this;
+            // MetadataItem is set by the caller after construction and raises no change, so the
+            // bindings resolve once the window is loaded.
+            this.Loaded += (sender, e) => this.DataContext = this;
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
