@@ -82,12 +82,15 @@ namespace RALROVO.Tests.AlarmServerDataModel
         }
 
         /// <summary>
-        /// Starts a work item as the progress dialog does and waits for its end.
+        /// Starts a work item as the progress dialog does and waits for its end: its final status, and the state
+        /// description that its AfterCancelOrFinish sets just after.
         /// </summary>
         public static void RunToEnd(IWorkItem workItem)
         {
+            string working = workItem.WorkItemStateDescription;
             workItem.Start();
-            WaitUntil(() => workItem.WorkStatus == WorkItemStatus.Finished || workItem.WorkStatus == WorkItemStatus.FinishedWithError);
+            WaitUntil(() => (workItem.WorkStatus == WorkItemStatus.Finished || workItem.WorkStatus == WorkItemStatus.FinishedWithError)
+                && workItem.WorkItemStateDescription != working);
         }
 
         public static void WaitUntil(Func<bool> condition)
