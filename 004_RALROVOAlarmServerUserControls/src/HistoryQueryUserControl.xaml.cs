@@ -2,6 +2,7 @@ using RALROVO.AlarmServer.DataModel.Data;
 using RALROVO.AlarmServer.DataModel.View;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Persistence.Serialization;
+using HistoryQuery = RALROVO.AlarmServer.DataModel.View.HistoryQuery;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,8 +56,8 @@ namespace RALROVO.AlarmServer.UserControls
 
         #region SelectedItems
 
-        public static readonly DependencyProperty SlectedItemsProperty =
-            DependencyProperty.Register("SlectedItems",
+        public static readonly DependencyProperty SelectedItemsProperty =
+            DependencyProperty.Register("SelectedItems",
             typeof(IList), typeof(HistoryQueryUserControl),
             new UIPropertyMetadata(null));
 
@@ -64,11 +65,11 @@ namespace RALROVO.AlarmServer.UserControls
         {
             get
             {
-                return (IList)GetValue(SlectedItemsProperty);
+                return (IList)GetValue(SelectedItemsProperty);
             }
             set
             {
-                SetValue(SlectedItemsProperty, value);
+                SetValue(SelectedItemsProperty, value);
             }
         }
 
@@ -176,13 +177,15 @@ namespace RALROVO.AlarmServer.UserControls
         {
             var dpd = DependencyPropertyDescriptor.FromProperty(DataContextProperty, typeof(HistoryQueryUserControl));
             // Each time DataContext changes to a HistoryQuery, that query gets a back reference to
-            // this control. A DataContext of any other type leaves the previous query's reference
-            // in place.
+            // this control, and its view gets this control's grouping and sorting, which a SortType
+            // set before the DataContext could not reach. A DataContext of any other type leaves the
+            // previous query's reference in place.
             dpd.AddValueChanged(this, (d, e) =>
             {
                 var historyQuery = this.DataContext as RALROVO.AlarmServer.DataModel.View.HistoryQuery;
                 if (historyQuery != null)
                     historyQuery.HistoryQueryUserControl = this;
+                SetGroupingAndSorting();
             });
         }
 
