@@ -1104,8 +1104,12 @@ namespace RALROVO.AlarmServer.DataModel.View
             {
                 // Settings are stored per server URI. This needs an identity on the current
                 // configuration, which is why the command is enabled only while the configuration
-                // is active.
-                settingsManager.GetSettingsForUri(AlarmServerConfiguration.AlarmServerIdentity.Uri).Update(this);
+                // is active. A server with no saved settings keeps the current view settings too.
+                AlarmServerBrowserSettings settings = settingsManager.GetSettingsForUri(AlarmServerConfiguration.AlarmServerIdentity.Uri);
+                if (settings != null)
+                {
+                    settings.Update(this);
+                }
             }
         }
     }

@@ -111,11 +111,16 @@ namespace RALROVO.AlarmServer.DataModel.View
 				if (downloadConfigurationDialog.ShowDialog() == true)
 				{
 					// The download runs on the UI thread with the address, user and password typed
-					// into the dialog. The window blocks until it returns.
-					var domainServerConfiguration = new Data.DomainServerConfiguration(RALROVO.AlarmServer.DataModel.Core.DomainServerConfiguration.DownloadData(downloadConfigurationDialog.DomainServer_Address, downloadConfigurationDialog.DomainServer_UserName, downloadConfigurationDialog.DomainServer_Password));
-					alarmServerEditorConfiguration.DomainServerConfiguration = domainServerConfiguration;
+					// into the dialog. The window blocks until it returns; without a connection it
+					// returns null after its message, and the configuration stays without domain data.
+					var downloadedDomainServerConfiguration = RALROVO.AlarmServer.DataModel.Core.DomainServerConfiguration.DownloadData(downloadConfigurationDialog.DomainServer_Address, downloadConfigurationDialog.DomainServer_UserName, downloadConfigurationDialog.DomainServer_Password);
+					if (downloadedDomainServerConfiguration != null)
+					{
+						var domainServerConfiguration = new Data.DomainServerConfiguration(downloadedDomainServerConfiguration);
+						alarmServerEditorConfiguration.DomainServerConfiguration = domainServerConfiguration;
 
-					view_AlarmServerEditor.DomainServerConfiguration.SetDomainServerConfiguration(alarmServerEditorConfiguration.DomainServerConfiguration);
+						view_AlarmServerEditor.DomainServerConfiguration.SetDomainServerConfiguration(alarmServerEditorConfiguration.DomainServerConfiguration);
+					}
 				}
 
 				// A blank alarm configuration is set whether or not the domain download took
