@@ -100,5 +100,19 @@ namespace RALROVO.SoftPLC.DataAccess.Tests
 			result.Read(new BinaryReader(wire));
 			Assert.Equal("ok", result.Value);
 		}
+
+		[Fact]
+		public async Task FileManagerCommandResponse_ReadNonBlockWhatSendWrites()
+		{
+			FileManagerCommandResult environment = new FileManagerCommandResult(FileManagerCommandType.GetEnvironment);
+			environment.DeviceEnvironment = new DeviceEnvironment { DirectorySeparatorChar = '\u00a7', DeviceDirectory = "dev", ConfigurationFile = "cfg" };
+			FileManagerCommandResponse read = await SendAndReadNonBlock(new FileManagerCommandResponse(null, null, environment, null, null), new FileManagerCommandResponse(null, null, null, null));
+			Assert.Equal(environment.DeviceEnvironment, read.Value.DeviceEnvironment);
+
+			FileManagerCommandResult directory = new FileManagerCommandResult(FileManagerCommandType.GetDirectory);
+			directory.FileItems = new System.Collections.ArrayList { new FileItem { ItemType = FileItemType.File, Name = "a.txt", Size = 5, Date = new DateTime(2026, 12, 14) } };
+			read = await SendAndReadNonBlock(new FileManagerCommandResponse(null, null, directory, null, null), new FileManagerCommandResponse(null, null, null, null));
+			Assert.Equal(directory.FileItems[0], Assert.Single(read.Value.FileItems));
+		}
 	}
 }

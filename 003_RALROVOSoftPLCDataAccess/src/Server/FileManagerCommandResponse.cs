@@ -7,7 +7,10 @@ using RALROVO.SoftPLC.DataAccess.RemoteAccess;
 using RALROVO.Core.Networking.Tcp.Server;
 using RALROVO.SoftPLCProxy.Engine;
 using RALROVO.SoftPLCProxy;
+using System.Text;
 using System.Threading.Tasks;
+using RALROVO.Core.Platforms;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 
 namespace RALROVO.SoftPLC.DataAccess.Server
 {
@@ -116,10 +119,81 @@ namespace RALROVO.SoftPLC.DataAccess.Server
             }
         }
 
-        public Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
+        public async Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
         {
-            // The asynchronous client does not receive file manager replies.
-            throw new NotSupportedException();
+            await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
+            m_value.Command = (Client.FileManagerCommandType)GenericBitConverter.ReadInt32(Endianness.LittleEndian, stream);
+            switch (m_value.Command)
+            {
+                case Client.FileManagerCommandType.GetLogicalDrives:
+                    {
+                        await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
+                        var count = GenericBitConverter.ReadInt32(Endianness.LittleEndian, stream);
+                        if (count < 0)
+                        {
+                            throw new InvalidDataException();
+                        }
+                        var logicalDrives = new List<String>();
+                        for (var i = 0; i < count; i++)
+                        {
+                            logicalDrives.Add(await Helpers.ReadStringFromStream(dataCommunicator, stream));
+                        }
+                        m_value.LogicalDrives = logicalDrives.ToArray();
+                    }
+                    break;
+
+                case Client.FileManagerCommandType.GetEnvironment:
+                    {
+                        // BinaryWriter.Write(char) writes the character as UTF-8: the first byte tells how many follow.
+                        await Helpers.EnsureByteCount(dataCommunicator, stream, 1);
+                        var first = GenericBitConverter.ReadUInt8(Endianness.LittleEndian, stream);
+                        var charBytes = new byte[first < 0x80 ? 1 : first < 0xE0 ? 2 : first < 0xF0 ? 3 : 4];
+                        charBytes[0] = first;
+                        await Helpers.EnsureByteCount(dataCommunicator, stream, charBytes.Length - 1);
+                        GenericBitConverter.ReadBytes(stream, charBytes.Length - 1).CopyTo(charBytes, 1);
+                        var envData = new Client.DeviceEnvironment();
+                        envData.DirectorySeparatorChar = Encoding.UTF8.GetChars(charBytes)[0];
+                        envData.DeviceDirectory = await Helpers.ReadStringFromStream(dataCommunicator, stream);
+                        envData.ConfigurationFile = await Helpers.ReadStringFromStream(dataCommunicator, stream);
+                        m_value.DeviceEnvironment = envData;
+                    }
+                    break;
+
+                case Client.FileManagerCommandType.GetDirectory:
+                    {
+                        await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
+                        var capacity = GenericBitConverter.ReadInt32(Endianness.LittleEndian, stream);
+                        m_value.FileItems = new ArrayList();
+                        for (var i = 0; i < capacity; i++)
+                        {
+                            await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
+                            var fileItem = new Client.FileItem();
+                            fileItem.ItemType = (Client.FileItemType)GenericBitConverter.ReadInt32(Endianness.LittleEndian, stream);
+                            fileItem.Name = await Helpers.ReadStringFromStream(dataCommunicator, stream);
+                            await Helpers.EnsureByteCount(dataCommunicator, stream, 16);
+                            fileItem.Size = GenericBitConverter.ReadInt64(Endianness.LittleEndian, stream);
+                            fileItem.Date = new DateTime(GenericBitConverter.ReadInt64(Endianness.LittleEndian, stream));
+                            m_value.FileItems.Add(fileItem);
+                        }
+                    }
+                    break;
+
+                case Client.FileManagerCommandType.SendFile:
+                case Client.FileManagerCommandType.DeleteFile:
+                case Client.FileManagerCommandType.DirectoryOperation:
+                    {
+                        await Helpers.EnsureByteCount(dataCommunicator, stream, 4);
+                        var fileOperationResult = new Client.FileOperationResult();
+                        fileOperationResult.ErrorCode = (Client.FileManagerErrorCode)GenericBitConverter.ReadInt32(Endianness.LittleEndian, stream);
+                        fileOperationResult.ExceptionMessage = await Helpers.ReadStringFromStream(dataCommunicator, stream);
+                        m_value.FileOperationResult = fileOperationResult;
+                    }
+                    break;
+
+                case Client.FileManagerCommandType.GetFile:
+                    // The file's content is saved through the blocking reader only (Read).
+                    throw new NotSupportedException();
+            }
         }
 
         public void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)
