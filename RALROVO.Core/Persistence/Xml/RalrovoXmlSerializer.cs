@@ -22,9 +22,14 @@ namespace RALROVO.Core.Persistence.Xml
         internal const string TypeIdAttribute = "typeId";
 
         /// <summary>
-        /// Types marked with SerializationGuidAttribute, found once per type id in the loaded assemblies.
+        /// Types marked with SerializationGuidAttribute in the loaded assemblies, by type id.
         /// </summary>
         private static readonly Dictionary<Guid, Type> s_MarkedTypes = new Dictionary<Guid, Type>();
+
+        /// <summary>
+        /// Number of loaded assemblies when s_MarkedTypes was last filled.
+        /// </summary>
+        private static int s_ScannedAssemblyCount;
 
         private readonly string m_FileName;
         private readonly Stream m_Stream;
@@ -129,18 +134,24 @@ namespace RALROVO.Core.Persistence.Xml
             }
             lock (s_MarkedTypes)
             {
-                if (!s_MarkedTypes.TryGetValue(typeId, out type))
+                Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
+                if (!s_MarkedTypes.TryGetValue(typeId, out type) && assemblies.Length != s_ScannedAssemblyCount)
                 {
-                    // Only assemblies that can use the attribute are searched.
+                    // The assemblies are searched again only once more have been loaded, and only
+                    // those that can use the attribute. Of two types with one id, the first found stays.
                     string coreName = typeof(SerializationGuidAttribute).Assembly.GetName().Name;
-                    type = AppDomain.CurrentDomain.GetAssemblies()
+                    foreach (Type marked in assemblies
                         .Where(a => a.GetName().Name == coreName || a.GetReferencedAssemblies().Any(r => r.Name == coreName))
-                        .SelectMany(GetLoadableTypes)
-                        .FirstOrDefault(t => SerializationGuidAttribute.GetTypeGuid(t) == typeId);
-                    if (type != null)
+                        .SelectMany(GetLoadableTypes))
                     {
-                        s_MarkedTypes[typeId] = type;
+                        Guid markedId = SerializationGuidAttribute.GetTypeGuid(marked);
+                        if (markedId != Guid.Empty)
+                        {
+                            s_MarkedTypes.TryAdd(markedId, marked);
+                        }
                     }
+                    s_ScannedAssemblyCount = assemblies.Length;
+                    s_MarkedTypes.TryGetValue(typeId, out type);
                 }
             }
             return type;
