@@ -8,16 +8,10 @@ namespace RALROVO.Core.UndoRedo
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="target">the object the change was made on</param>
+        /// <param name="target">the object the change was made on; a derived item keeps what it needs to replay the change</param>
         protected UndoItem(object target)
         {
-            Target = target;
         }
-
-        /// <summary>
-        /// The object the change was made on.
-        /// </summary>
-        public object Target { get; private set; }
 
         /// <summary>
         /// Reverts the change.
