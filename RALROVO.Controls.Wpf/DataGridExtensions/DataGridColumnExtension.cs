@@ -25,29 +25,9 @@ namespace RALROVO.Controls.Wpf
             return (bool)column.GetValue(FilterProperty);
         }
 
-        public static void SetFilter(DependencyObject column, bool value)
-        {
-            column.SetValue(FilterProperty, value);
-        }
-
-        public static FilterCondition GetFilterCondition(DependencyObject column)
-        {
-            return (FilterCondition)column.GetValue(FilterConditionProperty);
-        }
-
-        public static void SetFilterCondition(DependencyObject column, FilterCondition value)
-        {
-            column.SetValue(FilterConditionProperty, value);
-        }
-
         public static object GetFilterValue(DependencyObject column)
         {
             return column.GetValue(FilterValueProperty);
-        }
-
-        public static void SetFilterValue(DependencyObject column, object value)
-        {
-            column.SetValue(FilterValueProperty, value);
         }
 
         #endregion

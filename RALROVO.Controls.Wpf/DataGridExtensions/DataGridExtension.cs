@@ -36,11 +36,6 @@ namespace RALROVO.Controls.Wpf
             return (bool)dataGrid.GetValue(FilterProperty);
         }
 
-        public static void SetFilter(DependencyObject dataGrid, bool value)
-        {
-            dataGrid.SetValue(FilterProperty, value);
-        }
-
         #endregion
 
         #region Public Methods
