@@ -6,25 +6,26 @@ namespace RALROVO.Graphs.JalmeDorDataProvider.Temp
 {
 	/// <summary>
 	/// A data point to load: its id, the station it belongs to, the folder of that station's
-	/// domain, its RingCon address and the kind of its values. Points of the real-time database
-	/// also carry their SoftPLC variable and runtime id.
+	/// domain, its RingCon address and the kind of its values.
 	/// </summary>
 	public class DataPointInfo
 	{
 		public DataPointInfo(Guid id, string station, string dirPath, string rcAddr, HistoryValueType historyValueType)
-			: this(id, station, dirPath, rcAddr, historyValueType, Guid.Empty, string.Empty)
-		{
-		}
-
-		public DataPointInfo(Guid id, string station, string dirPath, string rcAddr, HistoryValueType historyValueType, Guid softPlcVariableGuid, string softPlcRtId)
 		{
 			Id = id;
 			Station = station;
 			DirPath = dirPath;
 			RcAddr = rcAddr;
 			HistoryValueType = historyValueType;
-			SoftPlcVariableGuid = softPlcVariableGuid;
-			SoftPlcRtId = softPlcRtId;
+		}
+
+		/// <summary>
+		/// A point of the real-time database. The stand-in finds its file by its RingCon address
+		/// like any other point, so it does not keep the SoftPLC variable and runtime id.
+		/// </summary>
+		public DataPointInfo(Guid id, string station, string dirPath, string rcAddr, HistoryValueType historyValueType, Guid softPlcVariableGuid, string softPlcRtId)
+			: this(id, station, dirPath, rcAddr, historyValueType)
+		{
 		}
 
 		public Guid Id { get; private set; }
@@ -32,8 +33,6 @@ namespace RALROVO.Graphs.JalmeDorDataProvider.Temp
 		public string DirPath { get; private set; }
 		public string RcAddr { get; private set; }
 		public HistoryValueType HistoryValueType { get; private set; }
-		public Guid SoftPlcVariableGuid { get; private set; }
-		public string SoftPlcRtId { get; private set; }
 
 		/// <summary>
 		/// The station's folder: the station's name under the domain folder.
