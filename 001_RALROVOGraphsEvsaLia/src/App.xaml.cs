@@ -15,7 +15,7 @@ namespace RALROVO.Graphs.EvsaLia
             base.OnStartup(e);
             if (e.Args.Length != 1)
             {
-                System.Windows.MessageBox.Show("Usage: RALROVO.Graphs.EvsaLia EXPORTED-DATA-POINTS-FILE", "RALROVO.Graphs.EvsaLia");
+                RALROVO.Controls.Wpf.MessageBox.Show("Usage: RALROVO.Graphs.EvsaLia EXPORTED-DATA-POINTS-FILE", "RALROVO.Graphs.EvsaLia");
                 Shutdown(1);
                 return;
             }
