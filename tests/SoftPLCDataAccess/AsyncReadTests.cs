@@ -35,9 +35,6 @@ namespace RALROVO.SoftPLC.DataAccess.Tests
 				m_source = source;
 			}
 
-			public bool IsSsl { get { return false; } }
-			public string RemoteEndPointDescription { get { return "stream"; } }
-
 			public Task Read(Stream stream, int count, TimeSpan timeout)
 			{
 				byte[] buffer = new byte[Math.Min(count, 3)];
@@ -48,16 +45,6 @@ namespace RALROVO.SoftPLC.DataAccess.Tests
 				}
 				stream.Write(buffer, 0, read);
 				return Task.CompletedTask;
-			}
-
-			public Task ReadExactCount(Stream stream, int count, TimeSpan timeout)
-			{
-				throw new NotSupportedException();
-			}
-
-			public Task Write(byte[] buffer, int offset, int count, TimeSpan timeout)
-			{
-				throw new NotSupportedException();
 			}
 		}
 
