@@ -25,25 +25,31 @@ namespace RALROVO.SoftPLC.Device
 		private Guid[] m_hw_priority_variables;
 		private TimeSpan m_hw_priority_update_period;
 
-		public DeviceConfiguration(ConfigurationReader settings, string settings_file, string directory)
+		public DeviceConfiguration(string settings_file, string directory)
 		{
-			m_settings = settings;
+			m_settings = new ConfigurationReader(settings_file);
 			m_directory = directory.EndsWith(Path.DirectorySeparatorChar) ? directory : directory + Path.DirectorySeparatorChar;
 			m_properties.GUID = Guid.NewGuid();
 			m_properties.SaveTime = File.GetLastWriteTime(settings_file);
 			m_properties.DirectorySeparator = Path.DirectorySeparatorChar;
-			m_properties.Name = settings["project"];
+			m_properties.Name = m_settings["project"];
 			m_properties.Location = settings_file;
 			m_properties.LoadSaveLockFillJustOnRuntime = new object();
 			m_run_mode = DeviceRunMode.Stopped;
 		}
 
-		internal Guid[] HwPriorityVariables
+		/// <summary>
+		/// The variables of the last HW priority update request, null before the first.
+		/// </summary>
+		public Guid[] HwPriorityVariables
 		{
 			get { return m_hw_priority_variables; }
 		}
 
-		internal TimeSpan HwPriorityUpdatePeriod
+		/// <summary>
+		/// The period of the last HW priority update request.
+		/// </summary>
+		public TimeSpan HwPriorityUpdatePeriod
 		{
 			get { return m_hw_priority_update_period; }
 		}

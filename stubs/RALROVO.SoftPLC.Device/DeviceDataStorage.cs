@@ -75,9 +75,7 @@ namespace RALROVO.SoftPLC.Device
 
 		public VariableImageList GetVariablesByGUIDs(Guid[] guids, int offset, int length)
 		{
-			Guid[] window = new Guid[length];
-			Array.Copy(guids, offset, window, 0, length);
-			return GetVariablesByGUIDs(window);
+			return GetVariablesByGUIDs(guids.AsSpan(offset, length).ToArray());
 		}
 
 		public void SetVariables(VariableImageList new_values, RemoteVersion remoteVersion)

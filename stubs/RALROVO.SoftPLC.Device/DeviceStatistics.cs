@@ -10,13 +10,8 @@ namespace RALROVO.SoftPLC.Device
 	/// </summary>
 	public class DeviceStatistics : ISoftPLCStatistics
 	{
-		private Stopwatch m_up_time;
+		private Stopwatch m_up_time = Stopwatch.StartNew();
 		private double m_last_cycle_duration;
-
-		public DeviceStatistics(Stopwatch up_time)
-		{
-			m_up_time = up_time;
-		}
 
 		/// <summary>
 		/// Counts one served data request that began at the given up time.

@@ -1,9 +1,6 @@
 // Stand-in for the soft-PLC device runtime, the host that implements ISoftPLCDevice. It is no
 // rebuilt runtime: it runs no engine cycles, it only lets the project's client and server run.
-using System;
-using System.Diagnostics;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Configuration;
 using RALROVO.SoftPLC.DataAccess;
 using RALROVO.SoftPLC.DataAccess.Server;
 
@@ -31,8 +28,8 @@ namespace RALROVO.SoftPLC.Device
 		/// </summary>
 		public SoftPLCDevice(string settings_file, VariablesStorage variables, string directory)
 		{
-			m_statistics = new DeviceStatistics(Stopwatch.StartNew());
-			m_configuration = new DeviceConfiguration(new ConfigurationReader(settings_file), settings_file, directory);
+			m_statistics = new DeviceStatistics();
+			m_configuration = new DeviceConfiguration(settings_file, directory);
 			m_data_storage = new DeviceDataStorage(variables, m_statistics);
 		}
 
@@ -49,22 +46,6 @@ namespace RALROVO.SoftPLC.Device
 		public ISoftPLCStatistics SoftPLCStatistics
 		{
 			get { return m_statistics; }
-		}
-
-		/// <summary>
-		/// The variables of the last HW priority update request, null before the first.
-		/// </summary>
-		public Guid[] HwPriorityVariables
-		{
-			get { return m_configuration.HwPriorityVariables; }
-		}
-
-		/// <summary>
-		/// The period of the last HW priority update request.
-		/// </summary>
-		public TimeSpan HwPriorityUpdatePeriod
-		{
-			get { return m_configuration.HwPriorityUpdatePeriod; }
 		}
 	}
 }

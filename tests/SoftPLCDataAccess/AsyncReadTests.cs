@@ -6,6 +6,7 @@ using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.SoftPLC.DataAccess.Client;
 using RALROVO.SoftPLC.DataAccess.RemoteAccess;
 using RALROVO.SoftPLC.DataAccess.Server;
+using RALROVO.SoftPLC.Device;
 using RALROVO.SoftPLCProxy.Engine;
 using Xunit;
 
@@ -75,8 +76,9 @@ namespace RALROVO.SoftPLC.DataAccess.Tests
 			Guid[] guids = { m_fixture.Label.GUID };
 			HwPriorityUpdateRequest priority = await SendAndReadNonBlock(new HwPriorityUpdateRequest(null, guids, TimeSpan.FromSeconds(3)), new HwPriorityUpdateRequest(device.SoftPLCDeviceConfiguration));
 			priority.GenerateResponse();
-			Assert.Equal(guids, m_fixture.Device.HwPriorityVariables);
-			Assert.Equal(TimeSpan.FromSeconds(3), m_fixture.Device.HwPriorityUpdatePeriod);
+			DeviceConfiguration device_configuration = (DeviceConfiguration)device.SoftPLCDeviceConfiguration;
+			Assert.Equal(guids, device_configuration.HwPriorityVariables);
+			Assert.Equal(TimeSpan.FromSeconds(3), device_configuration.HwPriorityUpdatePeriod);
 
 			Assert.Equal("ok", (await SendAndReadNonBlock(new StringResult("ok"), new StringResult())).Value);
 			MemoryStream wire = new MemoryStream();

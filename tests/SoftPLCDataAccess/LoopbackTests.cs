@@ -10,6 +10,7 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.SoftPLC.DataAccess.Client;
 using RALROVO.SoftPLC.DataAccess.RemoteAccess;
 using RALROVO.SoftPLC.DataAccess.Server;
+using RALROVO.SoftPLC.Device;
 using Xunit;
 
 namespace RALROVO.SoftPLC.DataAccess.Tests
@@ -227,8 +228,9 @@ namespace RALROVO.SoftPLC.DataAccess.Tests
 				configuration.SetHwPriorityUpdate(guids, TimeSpan.FromMilliseconds(250));
 				Assert.Equal("Tanks", configuration.Properties.Name); // a reply: the one-way request before it is served
 
-				Assert.Equal(guids, m_fixture.Device.HwPriorityVariables);
-				Assert.Equal(TimeSpan.FromMilliseconds(250), m_fixture.Device.HwPriorityUpdatePeriod);
+				DeviceConfiguration device_configuration = (DeviceConfiguration)m_fixture.Device.SoftPLCDeviceConfiguration;
+				Assert.Equal(guids, device_configuration.HwPriorityVariables);
+				Assert.Equal(TimeSpan.FromMilliseconds(250), device_configuration.HwPriorityUpdatePeriod);
 			}
 		}
 
