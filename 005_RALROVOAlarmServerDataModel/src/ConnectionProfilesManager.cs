@@ -41,11 +41,17 @@ namespace RALROVO.AlarmServer.DataModel
             return m_ConnectionProfiles.Any(connectionProfile => connectionProfile.Name == name);
         }
 
+        /// <summary>
+        /// Adds a profile after the others.
+        /// </summary>
         public void AddConnectionProfile(ConnectionProfile connectionProfile)
         {
             m_ConnectionProfiles.Add(connectionProfile);
         }
 
+        /// <summary>
+        /// Removes a profile; null or a profile not listed changes nothing.
+        /// </summary>
         public void RemoveConnectionProfile(ConnectionProfile connectionProfile)
         {
             m_ConnectionProfiles.Remove(connectionProfile);
@@ -64,6 +70,9 @@ namespace RALROVO.AlarmServer.DataModel
             return m_SelectedConnectionProfile;
         }
 
+        /// <summary>
+        /// Notes the profile chosen last.
+        /// </summary>
         public void SetSelectedConnectionProfile(ConnectionProfile connectionProfile)
         {
             m_SelectedConnectionProfile = connectionProfile;
@@ -86,6 +95,9 @@ namespace RALROVO.AlarmServer.DataModel
             Load(fileName, false, false);
         }
 
+        /// <summary>
+        /// Loads the profiles of a file written as Save writes them.
+        /// </summary>
         /// <param name="append">true to keep the current profiles; a loaded profile replaces the one of its name</param>
         /// <param name="takeSelection">true to choose the profile chosen last in the file</param>
         public void Load(string fileName, bool append, bool takeSelection)
