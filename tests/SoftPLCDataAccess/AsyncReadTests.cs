@@ -6,6 +6,7 @@ using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.SoftPLC.DataAccess.Client;
 using RALROVO.SoftPLC.DataAccess.RemoteAccess;
 using RALROVO.SoftPLC.DataAccess.Server;
+using RALROVO.SoftPLC.Device;
 using RALROVO.SoftPLCProxy.Engine;
 using Xunit;
 
@@ -35,9 +36,6 @@ namespace RALROVO.SoftPLC.DataAccess.Tests
 				m_source = source;
 			}
 
-			public bool IsSsl { get { return false; } }
-			public string RemoteEndPointDescription { get { return "stream"; } }
-
 			public Task Read(Stream stream, int count, TimeSpan timeout)
 			{
 				byte[] buffer = new byte[Math.Min(count, 3)];
@@ -48,16 +46,6 @@ namespace RALROVO.SoftPLC.DataAccess.Tests
 				}
 				stream.Write(buffer, 0, read);
 				return Task.CompletedTask;
-			}
-
-			public Task ReadExactCount(Stream stream, int count, TimeSpan timeout)
-			{
-				throw new NotSupportedException();
-			}
-
-			public Task Write(byte[] buffer, int offset, int count, TimeSpan timeout)
-			{
-				throw new NotSupportedException();
 			}
 		}
 
@@ -88,8 +76,9 @@ namespace RALROVO.SoftPLC.DataAccess.Tests
 			Guid[] guids = { m_fixture.Label.GUID };
 			HwPriorityUpdateRequest priority = await SendAndReadNonBlock(new HwPriorityUpdateRequest(null, guids, TimeSpan.FromSeconds(3)), new HwPriorityUpdateRequest(device.SoftPLCDeviceConfiguration));
 			priority.GenerateResponse();
-			Assert.Equal(guids, m_fixture.Device.HwPriorityVariables);
-			Assert.Equal(TimeSpan.FromSeconds(3), m_fixture.Device.HwPriorityUpdatePeriod);
+			DeviceConfiguration device_configuration = (DeviceConfiguration)device.SoftPLCDeviceConfiguration;
+			Assert.Equal(guids, device_configuration.HwPriorityVariables);
+			Assert.Equal(TimeSpan.FromSeconds(3), device_configuration.HwPriorityUpdatePeriod);
 
 			Assert.Equal("ok", (await SendAndReadNonBlock(new StringResult("ok"), new StringResult())).Value);
 			MemoryStream wire = new MemoryStream();
