@@ -108,9 +108,11 @@ namespace RALROVO.Controls.Wpf
             {
                 ContentPresenter contentPresenter = new ContentPresenter();
                 contentPresenter.Content = tabItem.Content;
-                contentPresenter.ContentTemplate = tabItem.ContentTemplate;
-                contentPresenter.ContentTemplateSelector = tabItem.ContentTemplateSelector;
-                contentPresenter.ContentStringFormat = tabItem.ContentStringFormat;
+                // As TabControl does: a tab that sets none of the three takes the control's own.
+                bool ownTemplate = tabItem.ContentTemplate != null || tabItem.ContentTemplateSelector != null || tabItem.ContentStringFormat != null;
+                contentPresenter.ContentTemplate = ownTemplate ? tabItem.ContentTemplate : ContentTemplate;
+                contentPresenter.ContentTemplateSelector = ownTemplate ? tabItem.ContentTemplateSelector : ContentTemplateSelector;
+                contentPresenter.ContentStringFormat = ownTemplate ? tabItem.ContentStringFormat : ContentStringFormat;
                 contentPresenter.Tag = selectedItem;
                 m_ItemsHolder.Children.Add(contentPresenter);
             }
