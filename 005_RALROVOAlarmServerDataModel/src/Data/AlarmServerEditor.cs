@@ -1,4 +1,5 @@
 using RALROVO.AlarmServer.DataModel.Core;
+using RALROVO.Core.Access.Server;
 using RALROVO.DataModel;
 
 namespace RALROVO.AlarmServer.DataModel.Data
@@ -81,11 +82,13 @@ namespace RALROVO.AlarmServer.DataModel.Data
                 }
                 
                 // The updater is created first because both the configuration and History are
-                // built on it.
-                AlarmPointsRecordUpdater = new AlarmPointsUpdater(alarmServerEditorConfiguration.AlarmServerConfiguration.AlarmServerIdentity);
+                // built on it. A configuration that was never downloaded has no alarm server
+                // identity: it opens as New leaves one, with no updater and no History.
+                ServerIdentity alarmServerIdentity = alarmServerEditorConfiguration.AlarmServerConfiguration.AlarmServerIdentity;
+                AlarmPointsRecordUpdater = alarmServerIdentity != null ? new AlarmPointsUpdater(alarmServerIdentity) : null;
 
                 AlarmServerConfiguration = new AlarmServerConfiguration(alarmServerEditorConfiguration.AlarmServerConfiguration, AlarmPointsRecordUpdater);
-                History = new History(AlarmServerConfiguration, AlarmPointsRecordUpdater);
+                History = AlarmPointsRecordUpdater != null ? new History(AlarmServerConfiguration, AlarmPointsRecordUpdater) : null;
 
                 // Points are activated only after the configuration and History exist.
                 foreach (AlarmPoint ap in AlarmServerConfiguration.AlarmPoints)
