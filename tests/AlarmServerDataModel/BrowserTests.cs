@@ -98,6 +98,13 @@ namespace RALROVO.Tests.AlarmServerDataModel
             Assert.Equal("operator", pump.User);
             Assert.False(pump.GetAlarmRecord().MakesSenseToBeAcknowledged());
             Assert.False(valve.GetAlarmRecord().MakesSenseToBeReset());
+
+            // The Editor then sets the acknowledged pump OK, as SetAlarmPointState builds the record from the point's.
+            AlarmRecord setOk = pump.GetAlarmRecord();
+            setOk.GenericState = State.None;
+            setOk.ChangeMethod = "AlarmEditor";
+            SetAlarmChange(setOk);
+            AlarmServers.WaitUntil(() => pump.GenericState.IsOk);
         }
 
         [Fact]

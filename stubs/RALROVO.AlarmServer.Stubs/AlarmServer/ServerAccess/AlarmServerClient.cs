@@ -111,7 +111,7 @@ namespace RALROVO.AlarmServer.ServerAccess
                 log.Records.Add(applied);
                 StandInServers.Write(RecordsFile, ROOT_records, log);
                 MessageLog.Write(Path.Combine(ServerFolder, MESSAGES_FOLDER), new Message(applied.ServerReceptionTime, applied.Id,
-                    string.Format("{0} ({1}, {2}, by {3})", applied.LogLine, applied.GenericState, applied.Command, applied.User).Trim()));
+                    string.Format("{0} ({1}, {2}, by {3})", applied.LogLine, applied.GenericState, alarmRecord.Command, applied.User).Trim()));
             }
         }
 
@@ -257,12 +257,13 @@ namespace RALROVO.AlarmServer.ServerAccess
         }
 
         /// <summary>
-        /// The record that results from applying a change to a point's current record.
+        /// The record that results from applying a change to a point's current record. It is kept as the
+        /// point's state, so it carries no command; the message log names the command.
         /// </summary>
         private AlarmRecord Apply(AlarmRecord current, AlarmRecord change)
         {
             DateTime now = DateTime.UtcNow;
-            AlarmRecord applied = new AlarmRecord(change.Id, change.ClientChangeTime, now, change.GenericState, change.Command, change.RecordFlags,
+            AlarmRecord applied = new AlarmRecord(change.Id, change.ClientChangeTime, now, change.GenericState, AlarmCommand.None, change.RecordFlags,
                 change.Importance, change.Kind, change.ChangeMethod, (Credentials != null) ? Credentials.Name : change.User, change.SubmitterInstanceId,
                 change.SubmitterInstanceName, change.SubmitterTypeId, change.ApplicationState, change.ApplicationTag, change.LogLine);
             if ((change.Command & (AlarmCommand.Acknowledge | AlarmCommand.Reset)) != AlarmCommand.None)
@@ -282,7 +283,6 @@ namespace RALROVO.AlarmServer.ServerAccess
             else
             {
                 applied.GenericState = (change.GenericState == State.None) ? State.Ok : change.GenericState;
-                applied.Command = AlarmCommand.None;
             }
             return applied;
         }
