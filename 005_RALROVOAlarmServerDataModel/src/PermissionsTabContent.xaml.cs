@@ -53,6 +53,8 @@ namespace RALROVO.AlarmServer.DataModel
 			InitializeComponent();
 			TreeItem = treeItem;
 			IsReadOnly = isReadOnly;
+			// Read-only, the permissions' check boxes cannot be changed.
+			gbPermissions.IsEnabled = !isReadOnly;
 			m_Users = users;
 			m_Groups = groups;
 			m_AllAvailablePermissions = allAvailablePermissions;
