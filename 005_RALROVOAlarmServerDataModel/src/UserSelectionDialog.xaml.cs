@@ -41,13 +41,14 @@ namespace RALROVO.AlarmServer.DataModel
 
         /// <summary>
         /// Users come first, then groups. The cast throws if any item is not an
-        /// AuthenticationEntity.
+        /// AuthenticationEntity. Without a domain server configuration both lists are null, and
+        /// the dialog lists no users or groups.
         /// </summary>
         public UserSelectionDialog(IList<User> users, IList<Group> groups)
         {
 
-            AuthenticationEntities.AddRange(users.Cast<AuthenticationEntity>());
-            AuthenticationEntities.AddRange(groups.Cast<AuthenticationEntity>());
+            AuthenticationEntities.AddRange((users ?? new List<User>()).Cast<AuthenticationEntity>());
+            AuthenticationEntities.AddRange((groups ?? new List<Group>()).Cast<AuthenticationEntity>());
 
             // The grids bind through each collection's default view, so the grouping added here
             // appears as one header per kind in both grids.
