@@ -196,6 +196,15 @@ namespace RALROVO.Graphs.EvsaLia
                     Templates.Add(file);
                 }
             }
+
+            if (domainDirectoryPaths.Count != 1)
+            {
+                DirectoryInfo executableDirectory = new DirectoryInfo(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName));
+                foreach (var file in executableDirectory.GetFiles("*.bgtpl", SearchOption.TopDirectoryOnly))
+                {
+                    Templates.Add(file);
+                }
+            }
         }
         /// <summary>
         /// Compares full paths with an exact, case-sensitive match. If nothing matches, the current
