@@ -66,6 +66,12 @@ namespace RALROVO.Tests.Engine
 			IVariable alarm = IVariable.CreateVariable("a", "", Guid.NewGuid(), typeof(AlarmState), 5L);
 			alarm.CommitValue(true, true);
 			Assert.Equal(5L, alarm.GetInt64Value());
+
+			// Text that is no number clears only the request bits; the alarm flags stay.
+			IVariable active = IVariable.CreateVariable("b", "", Guid.NewGuid(), typeof(AlarmState), 0x305L);
+			active.SetStringValue("on", ValueAttributes.NowAndGood);
+			active.CommitValue(true, true);
+			Assert.Equal(0x300L, active.GetInt64Value());
 		}
 
 		[Fact]

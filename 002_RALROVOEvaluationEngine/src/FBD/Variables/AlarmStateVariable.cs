@@ -193,10 +193,10 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
       }
       catch
       {
-        // On parse failure the staged value is cleared to 0, but the staged attributes are kept
+        // On parse failure the staged low byte is cleared to 0, but the staged attributes are kept
         // from the previous write.
         lock(m_value_access_lock)
-          m_temp_value = 0;
+          m_temp_value = m_value & 0xFFFFFF00L;
       }
     }
 
@@ -231,7 +231,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
       catch
       {
         lock(m_value_access_lock)
-          m_temp_value = 0;
+          m_temp_value = m_value & 0xFFFFFF00L;
       }
     }
     

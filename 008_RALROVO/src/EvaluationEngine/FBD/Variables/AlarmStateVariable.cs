@@ -260,7 +260,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 
 
         /// <summary>
-        /// Setting the string value is much the same as the int64 one...apart from that a non-int64 sequence will set the value to zero
+        /// Setting the string value is much the same as the int64 one...apart from that a non-int64 sequence will set the request bits to zero
         /// </summary>
  		public override void SetStringValue( string val, ValueAttributes value_attribs )
 		{
@@ -272,11 +272,11 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			}
 			catch
 			{
-				// The failure path clears the whole pending value, including its upper bits, and
-				// leaves the pending attributes unchanged.
+				// The failure path clears the pending request bits, keeps the committed upper bits,
+				// and leaves the pending attributes unchanged.
 				lock( m_value_access_lock )
 				{
-					m_temp_value = 0;
+					m_temp_value = (Int64) ( m_value & 0xFFFFFF00 );
 				}
 			}
 		}
@@ -309,7 +309,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			{
 				lock( m_value_access_lock )
 				{
-					m_temp_value = (Int64) 0;
+					m_temp_value = (Int64) ( m_value & 0xFFFFFF00 );
 				}
 			}
 		}
