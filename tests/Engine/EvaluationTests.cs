@@ -149,6 +149,10 @@ namespace RALROVO.Tests.Engine
 
 			plant.Engine.EvaluateAllExpressions();
 			Assert.False(plant.C.GetBoolValue());
+			// Text written through the negated input reaches B inverted, so "False" keeps B true.
+			in2.Variable.SetStringValue("False", ValueAttributes.NowAndGood);
+			plant.B.CommitValue(true, true);
+			Assert.True(plant.B.GetBoolValue());
 
 			in2.Negated = false;
 			in2.CreateTransformationVariables();

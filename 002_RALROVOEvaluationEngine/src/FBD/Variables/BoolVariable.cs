@@ -122,7 +122,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
     {
       // The string has to parse as "True" or "False", ignoring case. Any other text throws here
       // instead of falling back to false.
-      m_source.SetStringValue((!Convert.ToBoolean(val)).ToString(System.Globalization.CultureInfo.InvariantCulture), value_attribs);
+      m_source.SetStringValue(XmlConvert.ToString(!Convert.ToBoolean(val)), value_attribs);
     }
 
     /// <summary>

@@ -221,7 +221,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 		{
 			// The text must parse as a boolean ("True" or "False", case-insensitive), otherwise
 			// Convert throws before the source is touched.
-			m_source.SetStringValue((!System.Convert.ToBoolean(val)).ToString(System.Globalization.CultureInfo.InvariantCulture), value_attribs);
+			m_source.SetStringValue(System.Xml.XmlConvert.ToString(!System.Convert.ToBoolean(val)), value_attribs);
 		}
 
 		/// <summary>
