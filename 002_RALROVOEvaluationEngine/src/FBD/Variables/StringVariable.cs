@@ -29,6 +29,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
             {
                 m_value = "";
             }
+            m_temp_value = m_value;
         }
 
         public StringVariable(string variable_name, string unit, object init_value, FunctionNode parent_node) :
@@ -229,9 +230,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
             lock (m_value_access_lock)
             {
                 m_temp_value_attributes = value_attribs;
-                // ToString here uses the current culture, e.g. 1.5 may be stored as "1,5", which
-                // GetDoubleValue then cannot parse and turns into NaN.
-                m_temp_value = val.ToString();
+                // Stored in XML number form so that GetDoubleValue can parse it in any culture.
+                m_temp_value = XmlConvert.ToString(val);
             }
         }
 
