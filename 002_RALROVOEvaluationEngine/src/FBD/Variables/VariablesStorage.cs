@@ -248,10 +248,9 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
                 foreach (DictionaryEntry entry in m_variables_store)
                 {
                     VariableItem variable_item = entry.Value as VariableItem;
-                    // Removes SW-typed items that have no communication variable, which also
-                    // covers node terminal variables whose engine variables carry that system
-                    // type.
-                    if (variable_item.EngineVariable.SystemType == SystemVariableType.SW && 
+                    // Removes items with no system type and no communication variable, so the
+                    // SW system variables stay.
+                    if (variable_item.EngineVariable.SystemType == SystemVariableType.None && 
                         variable_item.CommunicationVariable == null)
                     {
                         delete_list.Add(variable_item);
