@@ -97,15 +97,20 @@ namespace RALROVO.SoftPLC.DataAccess.Client
         public void Read(System.IO.BinaryReader reader)
         {
             Int32 guids_count = reader.ReadInt32();
+            if (guids_count < 0)
+            {
+                throw new InvalidDataException();
+            }
 
             // alokuje sa pole GUIDsov
-            m_variable_guids = new Guid[guids_count];
+            System.Collections.Generic.List<Guid> variable_guids = new System.Collections.Generic.List<Guid>();
 
             // nacitaju sa pomocou guid tuple z prenosu
             for (Int32 i = 0; i < guids_count; i++)
             {
-                m_variable_guids[i] = new Guid(reader.ReadBytes(16));
+                variable_guids.Add(new Guid(reader.ReadBytes(16)));
             }
+            m_variable_guids = variable_guids.ToArray();
         }
 
         public async Task ReadNonBlock(RALROVO.Core.Networking.Tcp.Server.IDataCommunicator dataCommunicator, RALROVO.SoftPLCProxy.Engine.MemoryStreamWithDifferentReadAndWritePosition stream)

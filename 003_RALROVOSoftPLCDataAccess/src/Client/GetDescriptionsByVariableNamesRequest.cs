@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using RALROVO.Core.Networking.Tcp.Server;
@@ -51,11 +52,16 @@ namespace RALROVO.SoftPLC.DataAccess.Client
         public void Read(BinaryReader reader)
         {
             Int32 len = reader.ReadInt32();
-            m_variable_names = new string[len];
+            if (len < 0)
+            {
+                throw new InvalidDataException();
+            }
+            List<String> names = new List<String>();
             for (Int32 i = 0; i < len; ++i)
             {
-                m_variable_names[i] = reader.ReadString();
+                names.Add(reader.ReadString());
             }
+            m_variable_names = names.ToArray();
         }
 
         public Task ReadNonBlock(IDataCommunicator dataCommunicator, MemoryStreamWithDifferentReadAndWritePosition stream)
