@@ -45,12 +45,15 @@ namespace RALROVO.SoftPLC.DataAccess.Client
         void IMessageObject.Read(System.IO.BinaryReader reader)
         {
             Int32 varCount = reader.ReadInt32();
-            m_variableGuids = new Guid[varCount];
+            if (varCount < 0)
+                throw new System.IO.InvalidDataException("Invalid variable count.");
+            System.Collections.Generic.List<Guid> variableGuids = new System.Collections.Generic.List<Guid>();
 
             for (Int32 i = 0; i < varCount; i++)
             {
-                m_variableGuids[i] = new Guid(reader.ReadBytes(16));
+                variableGuids.Add(new Guid(reader.ReadBytes(16)));
             }
+            m_variableGuids = variableGuids.ToArray();
 
             m_priorityUpdatePeriod = new TimeSpan(reader.ReadInt64());
         }
