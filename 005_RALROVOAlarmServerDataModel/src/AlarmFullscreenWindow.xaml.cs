@@ -54,13 +54,22 @@ namespace RALROVO.AlarmServer.DataModel
         }
 
         /// <summary>
-        /// A null new value would throw here, and a replaced alarm point is never unsubscribed, so
-        /// its events keep reaching this window.
+        /// A replaced alarm point is unsubscribed before the new one is subscribed.
         /// </summary>
         private static void alarmPoint_DependencyPropertyChanged(System.Windows.DependencyObject sender, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             AlarmFullscreenWindow window = sender as AlarmFullscreenWindow;
-            (e.NewValue as AlarmPoint).PropertyChanged += window.alarmPoint_PropertyChanged;
+            if (e.OldValue is AlarmPoint)
+                (e.OldValue as AlarmPoint).PropertyChanged -= window.alarmPoint_PropertyChanged;
+            if (e.NewValue is AlarmPoint)
+                (e.NewValue as AlarmPoint).PropertyChanged += window.alarmPoint_PropertyChanged;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            if (AlarmPoint != null)
+                AlarmPoint.PropertyChanged -= alarmPoint_PropertyChanged;
         }
 
         private void alarmPoint_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
