@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using RALROVO.AlarmServer.DataModel.View;
@@ -151,7 +152,7 @@ namespace RALROVO.AlarmServer.DataModel
 
         /// <summary>
         /// The dictionary is replaced as a whole with the edited list; Add throws if two items
-        /// share a key, and that leaves the dictionary only partly rebuilt.
+        /// share a key, and the previous contents are then put back before the exception is passed on.
         /// </summary>
         public void UpdateSource()
         {
@@ -160,10 +161,23 @@ namespace RALROVO.AlarmServer.DataModel
                 return;
             }
 
-            AlarmPoint.MetadataDictionary.Clear();
-            foreach (MetadataItemViewModel mdetail in Metadata)
+            var previous = AlarmPoint.MetadataDictionary.ToList();
+            try
             {
-                AlarmPoint.MetadataDictionary.Add(mdetail.MetadataItem.Key, mdetail.MetadataItem);
+                AlarmPoint.MetadataDictionary.Clear();
+                foreach (MetadataItemViewModel mdetail in Metadata)
+                {
+                    AlarmPoint.MetadataDictionary.Add(mdetail.MetadataItem.Key, mdetail.MetadataItem);
+                }
+            }
+            catch
+            {
+                AlarmPoint.MetadataDictionary.Clear();
+                foreach (var entry in previous)
+                {
+                    AlarmPoint.MetadataDictionary.Add(entry.Key, entry.Value);
+                }
+                throw;
             }
         }
 
