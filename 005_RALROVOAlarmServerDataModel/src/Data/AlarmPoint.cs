@@ -435,15 +435,13 @@ namespace RALROVO.AlarmServer.DataModel.Data
         {
             if (Id == e.MetadataChangeItem.AlarmPointId)
             {
-                // After a remove the key is absent, so the code below adds the item back; removal
-                // alone does not leave the key out.
+                // A remove drops the key; any other change updates the existing item or adds it.
                 if (e.MetadataChangeItem.Remove)
                 {
                     if (MetadataDictionary.ContainsKey(e.MetadataChangeItem.Item.Key))
                         MetadataDictionary.Remove(e.MetadataChangeItem.Item.Key);
                 }
-
-                if (MetadataDictionary.ContainsKey(e.MetadataChangeItem.Item.Key))
+                else if (MetadataDictionary.ContainsKey(e.MetadataChangeItem.Item.Key))
                 {
                     MetadataDictionary[e.MetadataChangeItem.Item.Key].Value = e.MetadataChangeItem.Item.Value;
                 }
