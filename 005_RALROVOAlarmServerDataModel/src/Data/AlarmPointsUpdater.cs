@@ -180,7 +180,7 @@ namespace RALROVO.AlarmServer.DataModel.Data
 		{
 			try
 			{
-				while (IsActive)
+				while (IsActive && m_UpdateThread == Thread.CurrentThread)
 				{
 					//Upload...
 					UploadRecords(m_AlarmServerClient);
@@ -202,9 +202,12 @@ namespace RALROVO.AlarmServer.DataModel.Data
 				SetConnectionState(false, Resources.AlarmPointsRecordUpdater.ConnectionError);
 			}
 			// This runs after a normal stop and after an error, so the final state is always
-			// Disconnected.
-			SetConnectionState(false, Resources.AlarmPointsRecordUpdater.Disconnected);
-			Stop();
+			// Disconnected, unless a later Start has replaced this thread.
+			if (m_UpdateThread == Thread.CurrentThread)
+			{
+				SetConnectionState(false, Resources.AlarmPointsRecordUpdater.Disconnected);
+				Stop();
+			}
 		}
 
 		private void SetConnectionState(Boolean isConnected, String message)
