@@ -533,9 +533,12 @@ namespace RALROVO.AlarmServer.DataModel
 		/// </summary>
 		private void UpdateSelectedItem()
 		{
-			// Nothing here checks for null; if the combo box has no selection, the first visible
-			// server section throws.
+			// If the combo box has no selection, there is no profile to update.
 			ConnectionProfile currentConnectionProfile = (cbConnectionProfiles.SelectedItem as ConnectionProfile);
+			if (currentConnectionProfile == null)
+			{
+				return;
+			}
 
 			// Identities of hidden servers keep the values already stored in the profile.
 			if (!AlarmServer_Hide)
