@@ -48,6 +48,7 @@ namespace RALROVO.AlarmServer.ApplicationModel
             this.DataToUploadId = id;
             this.DataToUpload = data;
             this.m_Serializer = serializer;
+            this.m_Metadata = metadata;
 
             WorkItemName = itemName ?? DataModel.Resources.ServerClientUploadWorker.DataUploadToServer;
             WorkItemStateDescription = DataModel.Resources.ServerClientUploadWorker.UploadingDataToServer;
@@ -92,7 +93,7 @@ namespace RALROVO.AlarmServer.ApplicationModel
 
             //Subscribe to server event and start the actual upload
             this.ServerClient.ClientDataUploadCompleted += hnd;
-            this.ServerClient.UploadClientDataAsync(this.DataToUploadId, new RALROVO.Core.Persistence.Storage.MetadataClientPart(),
+            this.ServerClient.UploadClientDataAsync(this.DataToUploadId, this.m_Metadata,
                 new AsyncWriteToStreamDelegate((stream, workitem) =>
                 {
                     // Runs when the transport asks for the payload. DataToUpload is serialized
@@ -143,6 +144,7 @@ namespace RALROVO.AlarmServer.ApplicationModel
         }
 
         Action<T, Stream> m_Serializer;
+        RALROVO.Core.Persistence.Storage.MetadataClientPart m_Metadata;
     }
 
     //General Download Worker
