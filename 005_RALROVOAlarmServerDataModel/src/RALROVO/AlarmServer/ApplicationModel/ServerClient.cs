@@ -37,7 +37,7 @@ namespace RALROVO.AlarmServer.ApplicationModel
         {
             // Cancellation is polled on each progress report, so a cancelled work item stops the
             // transfer only at the next callback.
-            cancelTransfer = WorkStatus == WorkItemStatus.Cancelled;
+            cancelTransfer = WorkStatus == WorkItemStatus.Cancelling;
             // Transfer progress arrives as a percentage (0 to 100) and is scaled to the 0 to 1
             // range of Progress, so 50 becomes 0.5.
             Progress = percentDone / 100;
@@ -140,7 +140,7 @@ namespace RALROVO.AlarmServer.ApplicationModel
 
         private void ProgressCallback(IAsyncResult sender, double percentDone, out bool cancelTransfer)
         {
-            cancelTransfer = WorkStatus == WorkItemStatus.Cancelled;
+            cancelTransfer = WorkStatus == WorkItemStatus.Cancelling;
             Progress = percentDone / 100;
             // Here cancellation ends the work item directly, whereas the download worker passes
             // the cancellation to the client.
