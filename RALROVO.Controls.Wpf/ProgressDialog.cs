@@ -58,13 +58,13 @@ namespace RALROVO.Controls.Wpf
         {
             // If the user already pressed Cancel or Continue, DialogResult has a value and a late
             // Finished is ignored.
-            if (!this.DialogResult.HasValue)
+            if (!this.DialogResult.HasValue && !m_DialogResultNonAffine.HasValue)
             {
                 if (CloseWhenFinished)
                 {
                     // The result is also copied into the plain field, so DialogResultNotAffine can
                     // be read without going through the window.
-                    this.DialogResult = m_DialogResultNonAffine = true;
+                    SetResult(true);
                 }
                 else
                 {
@@ -223,7 +223,21 @@ namespace RALROVO.Controls.Wpf
 
         private void ContinueButton_Click(object sender, RoutedEventArgs e)
         {
-            this.DialogResult = m_DialogResultNonAffine = true;
+            SetResult(true);
+        }
+
+        private void SetResult(bool result)
+        {
+            m_DialogResultNonAffine = result;
+            try
+            {
+                this.DialogResult = result;
+            }
+            catch (InvalidOperationException)
+            {
+                // Shown non-modally: DialogResult cannot be set, so the window is closed directly.
+                this.Close();
+            }
         }
 
         #endregion
@@ -255,7 +269,7 @@ namespace RALROVO.Controls.Wpf
         {
             // This dialog holds no reference to the job, so Cancel only records false and closes.
             // The caller must act on that result.
-            this.DialogResult = m_DialogResultNonAffine = false;
+            SetResult(false);
         }
     }
 }
