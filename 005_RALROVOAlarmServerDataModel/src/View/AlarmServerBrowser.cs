@@ -851,6 +851,7 @@ namespace RALROVO.AlarmServer.DataModel.View
                 // A fresh manager is created on each save, and SaveSettings writes all entries it
                 // holds.
                 AlarmServerBrowserSettingsManager settingsManager = new AlarmServerBrowserSettingsManager();
+                settingsManager.LoadSettings();
                 // AddOrReplaceSettings keeps a single entry per server, so saving again overwrites
                 // the previous layout for that connection.
                 settingsManager.AddOrReplaceSettings(new AlarmServerBrowserSettings(alarmServerBrowser));
