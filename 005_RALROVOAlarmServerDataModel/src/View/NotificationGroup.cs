@@ -55,18 +55,27 @@ namespace RALROVO.AlarmServer.DataModel.View
 		{
 			ObservableCollection<Data.AlarmPoint> alarmPoints = new ObservableCollection<Data.AlarmPoint>();
 
+			if (m_AlarmPoints != null)
+			{
+				foreach (Data.AlarmPoint oldAlarmPoint in m_AlarmPoints)
+				{
+					oldAlarmPoint.AlarmPointUpdatedEvent -= ap_AlarmPointUpdatedEvent;
+				}
+			}
+
 			foreach (AppConfig.AlarmPoint guiAlarmPoint in m_NotificationGroup.AlarmPoints)
 			{
 				if (alarmServerConfiguration.AlarmPoints.ContainsKey(guiAlarmPoint.Id))
 				{
 					Data.AlarmPoint dataAlarmPoint = alarmServerConfiguration.AlarmPoints.GetValue(guiAlarmPoint.Id);
 					alarmPoints.Add(dataAlarmPoint);
-                    // The handler is subscribed by both lines, so it runs twice for each update.
-                    dataAlarmPoint.AlarmPointUpdatedEvent += new EventHandler<AlarmPointUpdatedEventArgs>(ap_AlarmPointUpdatedEvent);
+                    // Any earlier subscription is removed first, so the handler runs once for each update.
+                    dataAlarmPoint.AlarmPointUpdatedEvent -= new EventHandler<AlarmPointUpdatedEventArgs>(ap_AlarmPointUpdatedEvent);
                     dataAlarmPoint.AlarmPointUpdatedEvent += ap_AlarmPointUpdatedEvent;
 				}
 			}
 			AlarmPoints = alarmPoints;
+			ap_AlarmPointUpdatedEvent(this, null);
 		}
 
         /// <summary>
