@@ -93,6 +93,7 @@ namespace RALROVO.ApplicationModel {
         public BackgroundWorkerWorkItem()
         {
             this.m_commands = new CommandModel[] { WorkItemCommands.CancelCommandModel, WorkItemCommands.StartCommandModel };
+            this.WorkerSupportsCancellation = true;
         }
         #endregion
     }
