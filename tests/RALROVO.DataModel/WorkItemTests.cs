@@ -96,6 +96,7 @@ namespace RALROVO.Tests.DataModel
             Assert.Equal(WorkItemStatus.Cancelling, child.WorkStatus);
             child.Finish();
             Assert.Equal(WorkItemStatus.Cancelled, child.WorkStatus);
+            Assert.Equal(WorkItemStatus.Cancelled, group.WorkStatus);
             child.Finish();
             Assert.Equal(1, child.AfterCancelOrFinishCalls);
         }

@@ -219,7 +219,7 @@ namespace RALROVO.ApplicationModel
                 foreach (IWorkItem workItem in this.SubItems)
                 {
                     // Cancelled counts as done, so a group whose children were all cancelled still
-                    // ends as Finished or FinishedWithError.
+                    // ends as Finished or FinishedWithError, unless the group itself was cancelled.
                     allAreDone &= (workItem.WorkStatus == WorkItemStatus.Finished) || 
                                     (workItem.WorkStatus == WorkItemStatus.FinishedWithError) ||
                                     (workItem.WorkStatus == WorkItemStatus.Cancelled);
@@ -240,9 +240,12 @@ namespace RALROVO.ApplicationModel
                     {
                         this.Error = new ApplicationException("An error ocurred on child items", error);
                     }
-                    // Once all children report done, this overwrites the Cancelled status set by
-                    // Cancel.
-                    this.WorkStatus = (this.Error == null) ? WorkItemStatus.Finished : WorkItemStatus.FinishedWithError;
+                    // Once all children report done, the final status is set, keeping the Cancelled
+                    // status set by Cancel.
+                    if (this.WorkStatus != WorkItemStatus.Cancelled)
+                    {
+                        this.WorkStatus = (this.Error == null) ? WorkItemStatus.Finished : WorkItemStatus.FinishedWithError;
+                    }
                 }
                 // Format the statusDescription
                 Func<GroupWorkItem, string> statusFactory = this.StatusFactory;
