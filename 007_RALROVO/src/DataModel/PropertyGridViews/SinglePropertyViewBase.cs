@@ -93,9 +93,8 @@ namespace RALROVO.DataModel.PropertyGridViews
 		
 		protected sealed override void PropagateValueDownCore(IEnumerable<object> targets)
 		{
-			// Dereferences m_TargetPropertyInfo before the null check below, so a target type
-			// without the property throws here.
-			PropertyInfo otherP = GetType().GetProperty("Value", this.m_TargetPropertyInfo.PropertyType);
+			// Does nothing when the target type lacks the property.
+			PropertyInfo otherP = (this.m_TargetPropertyInfo != null) ? GetType().GetProperty("Value", this.m_TargetPropertyInfo.PropertyType) : null;
 			if ((this.m_TargetPropertyInfo != null) && (otherP != null))
 			{
 				foreach (object item in targets)
@@ -133,7 +132,7 @@ namespace RALROVO.DataModel.PropertyGridViews
 		protected override int ValidateValueCore()
 		{
 			int result = 0;
-			PropertyInfo otherP = GetType().GetProperty("Value", this.m_TargetPropertyInfo.PropertyType);
+			PropertyInfo otherP = (this.m_TargetPropertyInfo != null) ? GetType().GetProperty("Value", this.m_TargetPropertyInfo.PropertyType) : null;
 			if (otherP != null)
 			{
 				object value = otherP.GetValue(this, null);
