@@ -40,9 +40,8 @@ namespace RALROVO.DataModel.Validation
             get
             {
                 var exp = m_DefaultRegex;
-                // The first lookup runs outside the lock; only a miss takes the lock and checks
-                // again before compiling.
-                if (RegexString != null && !m_ExpressionCache.TryGetValue(RegexString, out exp))
+                // The lookup and any compile both run under the lock.
+                if (RegexString != null)
                 {
                     lock (m_Lock)
                     {
@@ -60,8 +59,8 @@ namespace RALROVO.DataModel.Validation
                                 m_ExpressionCache[RegexString] = m_DefaultRegex;
                             }
                         }
+                        exp = m_ExpressionCache[RegexString];
                     }
-                    exp = m_ExpressionCache[RegexString];
                 }
 
                 return exp;
