@@ -571,9 +571,9 @@ namespace RALROVO.EvaluationEngine.FBD
 		//
 		internal static void InitializeSingleExpression(Evaluation evaluation, FunctionNode expression, InitializationReason reason)
 		{
-			// W002 is added on every visit, before the cycle guard. A node reached from several
-			// expressions can therefore produce duplicate warnings.
-			if (expression.IsObsoleteNode())
+			// At program start, W002 is added on every visit, before the cycle guard. A node reached
+			// from several expressions can therefore produce duplicate warnings.
+			if ((reason == InitializationReason.ProgramStart) && expression.IsObsoleteNode())
 			{
 				evaluation.CompilerResults.AddMessage(new CompilerMessage(CompilerMessageType.Warning, "W002", String.Format("The node \"{0}\" is obsolete. Consider its replacement.", expression.NodeName), expression));
 			}
