@@ -134,7 +134,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			{
 				if(formatting_string == null || formatting_string == "")
 				{
-					return m_value.ToString("dd.MM yyyy HH:mm:ss.fff");
+					return m_value.ToString("dd.MM yyyy HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 				}
 				return m_value.ToString(formatting_string);
 			}
@@ -147,7 +147,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 				value_attribs = m_value_attributes;
 				if(formatting_string == null || formatting_string == "")
 				{
-					return m_value.ToString("dd.MM yyyy HH:mm:ss.fff");
+					return m_value.ToString("dd.MM yyyy HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 				}
 				return m_value.ToString(formatting_string);
 			}

@@ -125,7 +125,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 				// Same default pattern that SetStringValue parses, so the default text form
 				// round-trips.
 				if (formatting_string == null || formatting_string == "")
-					return m_value.ToString("dd.MM yyyy HH:mm:ss.fff");
+					return m_value.ToString("dd.MM yyyy HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 
 				return m_value.ToString(formatting_string);
 			}
@@ -138,7 +138,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 				value_attribs = m_value_attributes;
 
 				if (formatting_string == null || formatting_string == "")
-					return m_value.ToString("dd.MM yyyy HH:mm:ss.fff");
+					return m_value.ToString("dd.MM yyyy HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 
 				return m_value.ToString(formatting_string);
 			}
