@@ -276,9 +276,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			lock(m_value_access_lock)
 			{
 				m_temp_value_attributes = value_attribs;
-				// Uses the current culture, so 1.5 may be staged as "1,5", which GetDoubleValue
-				// then reads back as NaN.
-				m_temp_value = val.ToString();
+				// Uses the XML (invariant) format, so GetDoubleValue reads the same value back.
+				m_temp_value = XmlConvert.ToString(val);
 			}
 		}
 
