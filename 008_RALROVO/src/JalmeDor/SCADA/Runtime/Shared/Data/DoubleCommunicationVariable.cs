@@ -212,7 +212,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
             double v;
             try
             {
-                v = Convert.ToDouble(val);
+                v = Convert.ToDouble(val, CultureInfo.InvariantCulture);
             }
             catch
             {
