@@ -177,9 +177,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 			foreach(TPGSetup.SelectorItem item in tpg_setup.SelectorItems)
 			{
 				// Angle brackets in labels become underscores so the hand-built XML still parses;
-				// an ampersand is left as is.
+				// an ampersand is escaped.
 				string item_with_replaced_chars = item.Label.Replace("<", "_");
 				item_with_replaced_chars = item_with_replaced_chars.Replace(">", "_");
+				item_with_replaced_chars = item_with_replaced_chars.Replace("&", "&amp;");
 
 				// Only bool, double and int values are written; any other type, or null, saves an
 				// empty V.
@@ -221,7 +222,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 						case "N":
 							item.Label = child_node.InnerText;
 							break;
-						// Reads only booleans and Int32; a double such as "1.5" fails to parse and
+						// Reads booleans, Int32 and doubles; a value that parses as none of these
 						// leaves Value null.
 						case "V"://value
 							if(child_node.InnerText.ToLower() == "false")
@@ -240,7 +241,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 									{
 										item.Value=XmlConvert.ToInt32(child_node.InnerText);
 									}
-									catch(Exception) {}
+									catch(Exception)
+									{
+										try
+										{
+											item.Value=XmlConvert.ToDouble(child_node.InnerText);
+										}
+										catch(Exception) {}
+									}
 								}
 							}
 							break;
