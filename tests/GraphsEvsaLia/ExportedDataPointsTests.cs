@@ -16,7 +16,7 @@ namespace RALROVO.Tests.GraphsEvsaLia
     {
         private static string TryFile([CallerFilePath] string testFile = "")
         {
-            return Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "001_RALROVOGraphsEvsaLia", "try", "exportedDataPoints.xml");
+            return Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "RALROVO.Graphs.EvsaLia", "try", "exportedDataPoints.xml");
         }
 
         private static ExportedDataPoints Load(string file)
