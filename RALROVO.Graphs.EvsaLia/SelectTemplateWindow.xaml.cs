@@ -182,7 +182,8 @@ namespace RALROVO.Graphs.EvsaLia
 
         /// <summary>
         /// Scans every domain folder recursively for *.bgtpl files. A template saved inside a
-        /// station folder is still listed because that folder lies under its domain.
+        /// station folder is still listed because that folder lies under its domain. With no domain or
+        /// several, the executable's folder, where new templates are then saved, is scanned too.
         /// </summary>
         public void RefreshTemplates(List<string> domainDirectoryPaths)
         {
