@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using RALROVO.AlarmServer.DataModel.View;
@@ -151,8 +150,8 @@ namespace RALROVO.AlarmServer.DataModel
         #region IUpdateSource Members
 
         /// <summary>
-        /// The dictionary is replaced as a whole with the edited list; Add throws if two items
-        /// share a key, and the previous contents are then put back before the exception is passed on.
+        /// The dictionary is replaced as a whole with the edited list. The list is gathered first, so
+        /// when two items share a key, Add throws before the alarm point's dictionary is touched.
         /// </summary>
         public void UpdateSource()
         {
@@ -161,23 +160,15 @@ namespace RALROVO.AlarmServer.DataModel
                 return;
             }
 
-            var previous = AlarmPoint.MetadataDictionary.ToList();
-            try
+            Dictionary<string, MetadataItem> edited = new Dictionary<string, MetadataItem>();
+            foreach (MetadataItemViewModel mdetail in Metadata)
             {
-                AlarmPoint.MetadataDictionary.Clear();
-                foreach (MetadataItemViewModel mdetail in Metadata)
-                {
-                    AlarmPoint.MetadataDictionary.Add(mdetail.MetadataItem.Key, mdetail.MetadataItem);
-                }
+                edited.Add(mdetail.MetadataItem.Key, mdetail.MetadataItem);
             }
-            catch
+            AlarmPoint.MetadataDictionary.Clear();
+            foreach (KeyValuePair<string, MetadataItem> entry in edited)
             {
-                AlarmPoint.MetadataDictionary.Clear();
-                foreach (var entry in previous)
-                {
-                    AlarmPoint.MetadataDictionary.Add(entry.Key, entry.Value);
-                }
-                throw;
+                AlarmPoint.MetadataDictionary.Add(entry.Key, entry.Value);
             }
         }
 
