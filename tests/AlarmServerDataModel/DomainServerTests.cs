@@ -28,8 +28,16 @@ namespace RALROVO.Tests.AlarmServerDataModel
 
             DomainServerConfigurationDownloadWorker download = new DomainServerConfigurationDownloadWorker(
                 new RALROVO.Dialogs.Wpf.ServerIdentity { Address = address, UserName = "admin", Password = "admin" });
+            // A listener that reads the data once the download has finished gets it.
+            DomainServerConfiguration dataAtFinish = null;
+            download.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "WorkStatus" && download.WorkStatus == WorkItemStatus.Finished)
+                    dataAtFinish = download.ParsedData;
+            };
             AlarmServers.RunToEnd(download);
             Assert.Equal(WorkItemStatus.Finished, download.WorkStatus);
+            Assert.Same(download.ParsedData, dataAtFinish);
             Assert.Equal("Data downloaded from the server", download.WorkItemStateDescription);
 
             DomainServerConfiguration domain = download.ParsedData;

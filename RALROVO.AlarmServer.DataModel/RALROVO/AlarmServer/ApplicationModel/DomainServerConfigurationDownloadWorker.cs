@@ -68,15 +68,12 @@ namespace RALROVO.AlarmServer.ApplicationModel
 					ReportError(new ApplicationException("cannot download domain server information"));
 				}
 
-				// DoCancelOrFinish is reached both here and in the continuation, so it runs twice
-				// when the download succeeds.
-				DoCancelOrFinish();
-				
 				return configuration;
 			});
 
 			// The continuation catches exceptions thrown inside the task, which the task body
-			// itself does not handle.
+			// itself does not handle. It finishes the work once the task has ended, so a finish
+			// listener can read Data.
 			m_Task.ContinueWith((task) =>
 			{
 				if (task.Exception != null)
