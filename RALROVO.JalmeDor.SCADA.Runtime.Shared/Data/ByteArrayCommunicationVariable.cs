@@ -195,8 +195,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		}
 
 		/// <summary>
-		/// Unlike the bool variable, this raises no ValueSet event after storing, so subscribers
-		/// are not told about byte-array changes.
+		/// Like the bool variable, this raises the ValueSet event after storing, outside the lock.
 		/// </summary>
 		public void SetByteArrayValue( ValueSelection type, ByteArrayValue val, RuntimeValueAttributes value_data, ValueTransformation transformation )
 		{
@@ -226,6 +225,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 						break;
 				}
 			}
+
+			CallValueSetEventHandlers( type );
 		}
 
 		protected override void SetDefaultBadCommValue()

@@ -45,6 +45,17 @@ namespace RALROVO.Tests.Shared
 		}
 
 		[Fact]
+		public void ByteArrayValueSetReachesTheSubscribers()
+		{
+			ByteArrayCommunicationVariable bytes = new ByteArrayCommunicationVariable("b", "", ValueAccess.Read | ValueAccess.Write, ByteArrayValue.Empty, Guid.NewGuid());
+			int set = 0;
+			bytes.OnValueSet += (variable, type) => set++;
+			bytes.SetByteArrayValue(ValueSelection.Input, new ByteArrayValue(Guid.NewGuid(), new byte[] { 1 }), RuntimeValueAttributes.NowAndGood, ValueTransformation.None);
+			bytes.SetByteArrayValue(ValueSelection.Output, new ByteArrayValue(Guid.NewGuid(), new byte[] { 2 }), RuntimeValueAttributes.NowAndGood, ValueTransformation.None);
+			Assert.Equal(2, set);
+		}
+
+		[Fact]
 		public void PenaltyWithCommErrorPutsTheBadCommDefaultInTheInput()
 		{
 			DoubleCommunicationVariable variable = new DoubleCommunicationVariable("x", "", ValueAccess.Read, 0.0, Guid.NewGuid());
