@@ -188,6 +188,10 @@ namespace RALROVO.SoftPLC.DataAccess.Client
         {
             ProgramStopRequest stop_req = new ProgramStopRequest(null);
             BoolResult bool_result = m_socket_client.SendObject(stop_req, false) as BoolResult;
+            if (bool_result != null && bool_result.Value && device_stopped != null)
+            {
+                device_stopped(this);
+            }
         }
 
         /// <summary>

@@ -187,7 +187,9 @@ namespace RALROVO.SoftPLC.DataAccess.Tests
 
 				Assert.Empty(configuration.Run(false, DeviceRunMode.EvaluationOnly));
 				Assert.Equal(DeviceRunMode.EvaluationOnly, configuration.RunMode);
-				configuration.Stop(null, true);
+				ISoftPLCDeviceConfiguration stopped = null;
+				configuration.Stop(device => stopped = device, true);
+				Assert.Same(configuration, stopped);
 				Assert.Equal(DeviceRunMode.Stopped, configuration.RunMode);
 			}
 		}
