@@ -308,11 +308,27 @@ namespace RALROVO.AlarmServer.DataModel.Data
 				}
 				if (list != null)
 				{
-					foreach (SetMetadataItemCouple item in list)
+					int sent = 0;
+					try
 					{
-						// One call per queued item. If a call throws, the rest of this snapshot is
-						// neither sent nor put back, because the queue was already cleared.
-						alarmServerClient.SetMetadata(item.PathDefinition, item.MetadataItems.ToArray());
+						foreach (SetMetadataItemCouple item in list)
+						{
+							// One call per queued item. If a call throws, that item is dropped and
+							// the rest of this snapshot goes back to the front of the queue.
+							sent++;
+							alarmServerClient.SetMetadata(item.PathDefinition, item.MetadataItems.ToArray());
+						}
+					}
+					catch
+					{
+						lock (((System.Collections.ICollection)this.SetMetadataQueue).SyncRoot)
+						{
+							for (int i = list.Count - 1; i >= sent; i--)
+							{
+								this.SetMetadataQueue.Insert(0, list[i]);
+							}
+						}
+						throw;
 					}
 				}
 			}
@@ -350,9 +366,27 @@ namespace RALROVO.AlarmServer.DataModel.Data
 				}
 				if (list != null)
 				{
-					foreach (AlarmRecord module in list)
+					int sent = 0;
+					try
 					{
-						alarmServerClient.SetAlarmChange(module);
+						foreach (AlarmRecord module in list)
+						{
+							// As with metadata: a record that throws is dropped and the rest of
+							// this snapshot goes back to the front of the queue.
+							sent++;
+							alarmServerClient.SetAlarmChange(module);
+						}
+					}
+					catch
+					{
+						lock (((System.Collections.ICollection)this.SetRecordsQueue).SyncRoot)
+						{
+							for (int i = list.Count - 1; i >= sent; i--)
+							{
+								this.SetRecordsQueue.Insert(0, list[i]);
+							}
+						}
+						throw;
 					}
 				}
 			}

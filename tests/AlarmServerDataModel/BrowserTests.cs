@@ -8,6 +8,7 @@ using RALROVO.AlarmServer.ServerAccess;
 using RALROVO.AlarmServer.Shared;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.Core.Access.Server;
+using RALROVO.Core.Collections.Tree;
 using Xunit;
 using AlarmServerConfiguration = RALROVO.AlarmServer.DataModel.Core.AlarmServerConfiguration;
 
@@ -112,11 +113,29 @@ namespace RALROVO.Tests.AlarmServerDataModel
         {
             m_Updater.Start();
             AlarmServers.WaitUntil(() => m_Updater.ConnectionState.IsConnected);
-            // The server no longer knows the point the record is for.
-            SetAlarmChange(AlarmServers.Record("P9", State.Active, DateTime.UtcNow));
+            // The server no longer knows the point the first record is for; the record queued after it stays queued.
+            AlarmRecord next = AlarmServers.Record("P1", State.Active, DateTime.UtcNow);
+            lock (((ICollection)m_Updater.SetRecordsQueue).SyncRoot)
+            {
+                m_Updater.SetRecordsQueue.Add(AlarmServers.Record("P9", State.Active, DateTime.UtcNow));
+                m_Updater.SetRecordsQueue.Add(next);
+            }
             AlarmServers.WaitUntil(() => !m_Updater.IsActive);
             Assert.False(m_Updater.ConnectionState.IsConnected);
             Assert.Equal("Disconnected", m_Updater.ConnectionState.Message);
+            Assert.Same(next, Assert.Single(m_Updater.SetRecordsQueue));
+
+            // The next start sends that record, then fails on metadata for a tree the server does not have.
+            SetMetadataItemCouple following = new SetMetadataItemCouple(new PathDefinition("no tree", "Hall"), new List<MetadataItem>());
+            lock (((ICollection)m_Updater.SetMetadataQueue).SyncRoot)
+            {
+                m_Updater.SetMetadataQueue.Add(new SetMetadataItemCouple(new PathDefinition("no tree", "Hall"), new List<MetadataItem>()));
+                m_Updater.SetMetadataQueue.Add(following);
+            }
+            m_Updater.Start();
+            AlarmServers.WaitUntil(() => !m_Updater.IsActive);
+            Assert.Empty(m_Updater.SetRecordsQueue);
+            Assert.Same(following, Assert.Single(m_Updater.SetMetadataQueue));
         }
 
         [Fact]
