@@ -95,6 +95,11 @@ namespace RALROVO.AlarmServer.DataModel
 
         private string m_AlarmPointIdsFilter = String.Empty;
 
+        /// <summary>
+        /// Counts the reads started, on the UI thread; only the latest read shows its messages.
+        /// </summary>
+        private int m_ReadNumber;
+
         public MessageLogUserControl()
         {
             this.InitializeComponent();
@@ -142,6 +147,7 @@ namespace RALROVO.AlarmServer.DataModel
             // thread.
             var tfrom = From;
             var tto = To;
+            var readNumber = ++m_ReadNumber;
 
             var dt = DateTime.Now;
             Task.Factory.StartNew(() =>
@@ -157,6 +163,9 @@ namespace RALROVO.AlarmServer.DataModel
                     // until they are updated.
                     Dispatcher.Invoke(new Action(() =>
                     {
+                        // A read started later has replaced this one.
+                        if (readNumber != m_ReadNumber) return;
+
                         Messages = new ObservableCollection<Message>(list);
                         Console.WriteLine("Assign:" + (DateTime.Now - dt));
                         dt = DateTime.Now;
